@@ -1,0 +1,52 @@
+namespace Chipmunk.Views
+{
+    public class MenuPageItem
+    {
+        public MenuPageItem()
+        {
+            Title = "title";
+            TargetType = 0;
+        }
+   
+        
+        public string Title { get; set; }
+
+        public int TargetType { get; set; }
+
+        public Microsoft.Maui.Controls.OnPlatform<ImageSource> Icon
+        {
+            get
+            {
+                string imageName = string.Empty;
+                // Any value outside 1 to 4, including the default 0, gets the settings icon.
+                switch (TargetType)
+                {
+                    case 1:
+                        imageName = "chat";
+                        break;
+                    case 2:
+                        imageName = "logout";
+                        break;
+                    case 3:
+                        imageName = "help";
+                        break;
+                    case 4:
+                        imageName = "feedback";
+                        break;
+                    default:
+                        imageName = "tab_settings";
+                        break;
+                }
+                // Each key must exist in the app's resources as an OnPlatform<ImageSource>; a
+                // missing key or another resource type throws here.
+                return (Microsoft.Maui.Controls.OnPlatform<ImageSource>)Application.Current.Resources[imageName];
+            }
+        }
+
+        public MenuPageItem(string title, int targetType)
+        {
+            Title = title;
+            TargetType = targetType;
+        }
+    }
+}

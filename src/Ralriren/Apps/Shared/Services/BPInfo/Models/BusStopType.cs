@@ -1,0 +1,16 @@
+namespace Ralriren.Apps.Shared.Services.BPInfo.Models;
+
+/// <summary>
+/// Numeric values follow declaration order, so reordering or inserting renumbers members.
+/// </summary>
+public enum BusStopType
+{
+    Pickup,
+    Dropoff,
+    SchoolPickup,
+    SchoolDropoff,
+    TransferPickup,
+    TransferDropoff,
+    WayPoint,
+    TurnaroundPoint
+}
