@@ -9,7 +9,6 @@ using Microsoft.Maui.Controls.Xaml;
 using System.Net.Http;
 using System.Net;
 using Chipmunk.Models;
-using Chipmunk.DependencyServices;
 using Chipmunk.Views;
 using Ralriren.Apps.Shared;
 using Microsoft.Maui.Storage;
@@ -27,6 +26,7 @@ using Ralriren.Apps.Shared.Models;
 using CommunityToolkit.Mvvm.Messaging;
 using Ralriren.Apps.Shared.Services.Utilities;
 using Ralriren.Apps.Shared.Utilities;
+using Alert = Chipmunk.Models.Alert;
 
 namespace Chipmunk
 {

@@ -1,2 +1,3 @@
-// Stand-in for the phone: starts the app (filled in by the device work).
-Console.WriteLine("device");
+// Stands in for the phone: the console that starts the app on the phone's text screen (args: --api URL --data DIR).
+var phone = PhoneStandIn.Phone.Start(args, Console.Out);
+return phone.Run(Console.In);

@@ -6,7 +6,7 @@ internal class FormDatePicker : DatePicker, IDatePicker
     /// The explicit implementation only applies to calls made through IDatePicker. Setting Date on
     /// the class itself skips this workaround.
     /// </summary>
-    DateTime IDatePicker.Date
+    DateTime? IDatePicker.Date
     {
         get { return base.Date; }
         set
@@ -17,7 +17,7 @@ internal class FormDatePicker : DatePicker, IDatePicker
             {
                 // Make the new value different. Once assigned to the native control,
                 // they can go back to being the same, and it will refresh the UI
-                base.Date = value.AddDays(-1);
+                base.Date = value?.AddDays(-1);
             }
             base.Date = value;
             // Raised explicitly so Date bindings update on this interface path.

@@ -1,12 +1,10 @@
 using Chipmunk.Models;
 using Chipmunk.Utilities;
 using Chipmunk.Views;
-using Chipmunk.Views.Settings.Auth;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Security;
 using Ralriren.Apps.Shared.Utilities;
-using Ralriren.Apps.Shared.Views.Settings.Auth;
 using Microsoft.Maui.Controls;
 
 namespace Chipmunk.ETA

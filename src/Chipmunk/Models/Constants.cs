@@ -1,5 +1,6 @@
 using System;
 using Ralriren.Apps.Shared;
+using IAppInfo = Ralriren.Apps.Shared.IAppInfo;
 
 namespace Chipmunk.Models
 {

@@ -27,7 +27,7 @@ namespace Chipmunk.Models
         public string ETAUnavailableMessage { get; set; }
         public double BusLatitude { get; set; }
         public double BusLongitude { get; set; }
-        public int BusHeading { get; set; }
+        public float BusHeading { get; set; }
         public double StopLatitude { get; set; }
         public double StopLongitude { get; set; }
         public double SchoolLatitude { get; set; }

@@ -2,7 +2,6 @@ using System.Reflection;
 using Ralriren.Apps.Shared;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Security;
-using Ralriren.Apps.Shared.Security.Services;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Ralriren.Apps.Shared.Utilities;
 using Newtonsoft.Json;

@@ -1,7 +1,5 @@
 using Chipmunk.ETA;
 using Chipmunk.Models;
-using Chipmunk.Repositories;
-using Chipmunk.Repositories.DataRepository;
 using Chipmunk.Utilities;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;

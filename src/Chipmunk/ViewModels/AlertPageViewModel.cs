@@ -1,12 +1,12 @@
 using Chipmunk.ETA;
 using Chipmunk.Models;
-using Chipmunk.Repositories;
 using Chipmunk.Utilities;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Ralriren.Apps.Shared.ViewModels;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Alert = Chipmunk.Models.Alert;
 
 namespace Chipmunk.ViewModels
 {

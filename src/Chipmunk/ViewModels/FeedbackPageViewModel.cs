@@ -12,6 +12,7 @@ using Microsoft.Maui.Graphics;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
+using Student = Chipmunk.Models.Student;
 
 namespace Chipmunk.ViewModels
 {
@@ -145,7 +146,7 @@ namespace Chipmunk.ViewModels
             // Signed-out users get a category list built with zero students.
             Categories = FeedbackCategory.GetFeedbackCategories(LoggedIn, Students.Count);
 
-            if (PageName == nameof(AppRatingView))
+            if (PageName == "AppRatingView")
             {
                 // Arriving from the rating view preselects the Rating category; First() throws if
                 // GetFeedbackCategories returns no Rating entry.

@@ -10,6 +10,7 @@ using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Ralriren.Apps.Shared.Utilities;
 using Ralriren.Apps.Shared.ViewModels;
 using OneSignalSDK.DotNet;
+using Student = Chipmunk.Models.Student;
 
 namespace Chipmunk.ViewModels;
 

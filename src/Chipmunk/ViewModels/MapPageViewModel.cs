@@ -187,6 +187,7 @@ public class MapPageViewModel : PageViewModel
                 {
                     Logger.Error("currSTudentETA is null");
                     map.MoveToRegion(MAUIMapUtilities.NorthAmerica);
+                    EndCommand();
                     return;
                 }
                 else

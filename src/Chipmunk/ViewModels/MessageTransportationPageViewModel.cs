@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Chipmunk.Models;
 using Chipmunk.Utilities;
-using CommunityToolkit.Maui.Alerts;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Microsoft.Maui.Controls;

@@ -1,11 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Chipmunk.GTFS;
 using Chipmunk.Models;
 using Chipmunk.Services;
 using Chipmunk.Utilities;
 using Chipmunk.Views;
-using Ralriren.Apps.Data.Portable;
 using Ralriren.Apps.Shared;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Logging;
@@ -244,7 +242,9 @@ namespace Chipmunk.ViewModels
                 if(ex.Message.Contains("Javax.Crypto.AEADBadTagException"))
                 {
                     Logger.Info("Deleting shared preferences due to Android setting corruption bug");
+#if ANDROID
                     Microsoft.Maui.ApplicationModel.Platform.AppContext.DeleteSharedPreferences("com.busplanner.parent.microsoft.maui.essentials.preferences");
+#endif
                 }
                 Logger.Error("SecureStorage validity test", ex);
             }

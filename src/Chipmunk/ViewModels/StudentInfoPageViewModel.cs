@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using Chipmunk.Models;
 using Ralriren.Apps.Shared;
 using Ralriren.Apps.Shared.Localization;

@@ -9,7 +9,6 @@ using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
 using Colors = Microsoft.Maui.Graphics.Colors;
 using TextAlignment = Microsoft.Maui.TextAlignment;
-using CommunityToolkit.Maui.Layouts;
 using Font = Microsoft.Maui.Font;
 
 namespace Chipmunk.Views;

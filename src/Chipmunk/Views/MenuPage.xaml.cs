@@ -7,7 +7,6 @@ using Chipmunk.Models;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Utilities;
-using Ralriren.Apps.Shared.Layout;
 
 namespace Chipmunk.Views
 {

@@ -1,9 +1,6 @@
 using Chipmunk.ViewModels;
 using Microsoft.Maui.Controls;
-using MauiEx;
 using Microsoft.Maui.Layouts;
-using CommunityToolkit.Maui.Core.Primitives;
-using Android.Content.Res;
 using System.Net.Http;
 using System.Net.Http.Json;
 using Microsoft.Maui.Controls.Internals;

@@ -1,11 +1,8 @@
 using Chipmunk.Controls;
-using Chipmunk.Helpers;
 using Chipmunk.ViewModels;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Utilities;
 using CommunityToolkit.Mvvm.Messaging;
-using static Chipmunk.Helpers.Constants;
-using Chipmunk.Messages;
 using System;
 using Microsoft.Maui.Graphics;
 #if IOS || MACCATALYST

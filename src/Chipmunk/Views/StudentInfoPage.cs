@@ -3,6 +3,7 @@
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
+using Ralriren.Apps.Shared.Services.BPInfo.Models;
 
 namespace Chipmunk.Views
 {
@@ -13,7 +14,7 @@ namespace Chipmunk.Views
 		/// Builds the template for one stop row; bindings without a source resolve against the stop
 		/// item that becomes the BindingContext.
 		/// </summary>
-		private View CreateStudentStopView()
+		private View CreateToSchoolStopItem()
 		{
 			// Column 0 is 40 wide for icons and column 1 takes the rest; row 0 holds the time and
 			// location line, row 1 sizes to the details, which collapse when hidden.
@@ -268,6 +269,168 @@ namespace Chipmunk.Views
 
 			return root;
 		}
+
+		private View CreateFromSchoolStopItem() => CreateToSchoolStopItem();
+
+        // Row of the student's address list: icon, title and wrapped address text
+        private object CreateStudentAddressItem()
+        {
+            // Both star rows split the height evenly; the auto column fits the icon and the star
+            // column takes the remaining width.
+            var grid0 = new Grid
+            {
+                RowDefinitions =
+                {
+                    new RowDefinition(GridLength.Star),
+                    new RowDefinition(GridLength.Star),
+                },
+                ColumnDefinitions =
+                {
+                    new ColumnDefinition(GridLength.Auto),
+                    new ColumnDefinition(GridLength.Star),
+                },
+                ColumnSpacing = 10d,
+            };
+
+            // image0
+            var image0 = new Image
+            {
+                Aspect = Aspect.AspectFit,
+                HorizontalOptions = LayoutOptions.Start,
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Margin = new Thickness(10d, 2d, 5d, 0d),
+            };
+            Grid.SetRow(image0, 0);
+            Grid.SetColumn(image0, 0);
+            // If neither dictionary holds "address", the source is set to null and the row shows
+            // no icon.
+            image0.SetValue(Image.SourceProperty, FindResource("address"));
+            grid0.Children.Add(image0);
+
+            // label0
+            var label0 = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                TextColor = Colors.Black,
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                VerticalOptions = LayoutOptions.Center,
+            };
+            Grid.SetRow(label0, 0);
+            Grid.SetColumn(label0, 1);
+            // The path comes from nameof, so renaming the property keeps this binding in step.
+            label0.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressTitle)));
+            grid0.Children.Add(label0);
+
+            // label1
+            var label1 = new Label
+            {
+                HorizontalOptions = LayoutOptions.Start,
+                TextColor = Colors.Black,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                LineBreakMode = LineBreakMode.WordWrap,
+            };
+            Grid.SetRow(label1, 1);
+            Grid.SetColumn(label1, 1);
+            label1.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressValue), BindingMode.OneWay));
+            grid0.Children.Add(label1);
+
+            return grid0;
+        }
+
+        /// <summary>
+        /// Looks in the page's resources before the application's, so a page-level key hides an
+        /// app-wide one; returns null when neither has the key.
+        /// </summary>
+        private object FindResource(string key)
+        {
+            if (Resources != null && Resources.TryGetValue(key, out var value))
+                return value;
+
+            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
+                return value;
+
+            return null;
+        }
+
+        private DataTemplate CreateStudentScanTemplate()
+        {
+            // The factory runs for each entry it realises, so every scan gets its own view tree
+            // and no view is shared between rows.
+            return new DataTemplate(() =>
+            {
+                // Zero spacing means the only vertical gaps between rows come from the margins.
+                var container = new StackLayout
+                {
+                    Orientation = StackOrientation.Vertical,
+                    Spacing = 0d
+                };
+
+                var timeRow = new StackLayout { Orientation = StackOrientation.Horizontal };
+
+                var timeImage = new Image
+                {
+                    Aspect = Aspect.AspectFit,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Center,
+                    Margin = new Thickness(15d, 2d, 10d, 2d)
+                };
+                // The source is looked up once, when each entry is built. Later changes to the
+                // "time" resource do not reach entries that already exist.
+                timeImage.SetValue(Image.SourceProperty, FindResource("time"));
+                timeRow.Children.Add(timeImage);
+
+                var timeLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Start,
+                    TextColor = Colors.Black,
+                    FontAttributes = FontAttributes.Bold,
+                    FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+                    VerticalTextAlignment = TextAlignment.Center
+                };
+                // The path resolves against each entry's binding context, and nameof keeps it in
+                // step if StudentScan.TimeText is renamed.
+                timeLabel.SetBinding(Label.TextProperty, new Binding(nameof(StudentScan.TimeText)));
+                timeRow.Children.Add(timeLabel);
+
+                container.Children.Add(timeRow);
+
+                var addressRow = new StackLayout { Orientation = StackOrientation.Horizontal };
+
+                var addressImage = new Image
+                {
+                    Aspect = Aspect.AspectFit,
+                    HorizontalOptions = LayoutOptions.Start,
+                    VerticalOptions = LayoutOptions.Center,
+                    Margin = new Thickness(15d, 2d, 10d, 2d)
+                };
+                addressImage.SetValue(Image.SourceProperty, FindResource("address"));
+                addressRow.Children.Add(addressImage);
+
+                var addressLabel = new Label
+                {
+                    HorizontalOptions = LayoutOptions.Start,
+                    TextColor = Colors.Black,
+                    FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)),
+                    LineBreakMode = LineBreakMode.WordWrap,
+                    VerticalTextAlignment = TextAlignment.Center
+                };
+                addressLabel.SetBinding(Label.TextProperty, new Binding(nameof(StudentScan.Address)));
+                addressRow.Children.Add(addressLabel);
+
+                container.Children.Add(addressRow);
+
+                var separator = new BoxView
+                {
+                    BackgroundColor = Color.FromRgb(200, 200, 200),
+                    HeightRequest = 1d,
+                    Margin = new Thickness(20d, 5d)
+                };
+                container.Children.Add(separator);
+
+                return container;
+            });
+        }
 
 		/// <summary>
 		/// Looks in the page's resources first, then the application's, so a page-level entry with

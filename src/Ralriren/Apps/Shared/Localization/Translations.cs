@@ -39,13 +39,13 @@ public static class Translations
             if
 			(
 				!string.IsNullOrEmpty(propertyName) &&
-				!Ralriren.Apps.Shared.Localization.Translator.Dictionary.ContainsKey(propertyName) &&
+				!Ralriren.Apps.Shared.Translator.Dictionary.ContainsKey(propertyName) &&
 				!string.IsNullOrEmpty(english)
 			)
             {
                 lock(Translations.dictionaryLock)
                 {
-				    Ralriren.Apps.Shared.Localization.Translator.Dictionary.Add(propertyName, english ?? "", french ?? "", spanish ?? "");
+				    Ralriren.Apps.Shared.Translator.Dictionary.Add(propertyName, english ?? "", french ?? "", spanish ?? "");
                 }
 			}
         }
@@ -58,7 +58,7 @@ public static class Translations
         // Otherwise fall through and return the English translation if provided.
         // This is to account for translations which are set as dynamic values; the English value is still present in the properties dictionary,
         // and should be returned when French or Spanish translation is not provided/applicable.
-        Language language = Ralriren.Apps.Shared.Localization.Translator.Language;
+        Language language = Ralriren.Apps.Shared.Translator.Language;
         if (language == Ralriren.Apps.Shared.Language.Spanish && !string.IsNullOrEmpty(spanish))
         {
             return ProcessTranslation(spanish);
@@ -282,8 +282,8 @@ public static class Translations
     public static string HaveASafeDrive { get { return ChooseTranslation("HaveASafeDrive", "Have A Safe Drive", "Bonne route", "Que tenga un buen recorrido"); } }
     public static string HaveDigit { get { return ChooseTranslation("HaveDigit", "Have a numerical digit (0-9)", "avoir un chiffre (0-9)", "tener un dígito numérico (0-9)"); } }
     public static string HaveLower { get { return ChooseTranslation("HaveLower", "Have a lower-case letter (a-z)", "avoir une lettre minuscule (a-z)", "tener una letra minúscula (a-z)"); } }
-    public static string HaveSymbol { get { return ChooseTranslation("HaveSymbol", "Have an upper-case letter (A-Z)", "avoir une lettre majuscule (A-Z)", "tener una letra mayúscula (A-Z)"); } }
-    public static string HaveUpper { get { return ChooseTranslation("HaveUpper", "Have a symbol", "avoir un symbole", "tener un símbolo"); } }
+    public static string HaveSymbol { get { return ChooseTranslation("HaveSymbol", "Have a symbol", "avoir un symbole", "tener un símbolo"); } }
+    public static string HaveUpper { get { return ChooseTranslation("HaveUpper", "Have an upper-case letter (A-Z)", "avoir une lettre majuscule (A-Z)", "tener una letra mayúscula (A-Z)"); } }
     public static string Hello { get { return ChooseTranslation("Hello", "Hello", "Hello", "Hola"); } }
     public static string Help { get { return ChooseTranslation("Help", "Help", "Aide", "Ayuda"); } }
     public static string Hide { get { return ChooseTranslation("Hide", "Hide", "Cacher", default!); } }
@@ -560,6 +560,7 @@ public static class Translations
     public static string WebsiteUnreachable { get { return ChooseTranslation("WebsiteUnreachable", "The transportation provider's website is not reachable at the moment. Please try again later.", "Le site Web du fournisseur de transport n'est pas joignable pour le moment. Veuillez réessayer plus tard.", "No se puede acceder a la página web del proveedor de transporte en este momento. Por favor, inténtelo de nuevo más tarde."); } }
     public static string Welcome { get { return ChooseTranslation("Welcome", "Welcome", "Bienvenue", "Bienvenido"); } }
     public static string WelcomeToChipmunk { get { return ChooseTranslation("WelcomeToChipmunk", "Welcome to Chipmunk", "Bienvenue à Chipmunk", "Bienvenido a Chipmunk"); } }
+    public static string WestlandClosedToday { get { return ChooseTranslation("WestlandClosedToday", "Westland Middle School closed today", null, null); } }
     public static string TelvonorClosedToday { get { return ChooseTranslation("TelvonorClosedToday", "Telvonor Middle School closed today", "L'école Telvonor Middle School est fermée aujourd'hui", null); } }
     public static string Whoops { get { return ChooseTranslation("Whoops", "Whoops! An error occurred", "Oups! Une erreur s'est produite.", "Se ha producido un error."); } }
     public static string Yes { get { return ChooseTranslation("Yes", "Yes", "Oui", "Si"); } }
@@ -678,14 +679,14 @@ public static class Translations
     public static string ToCSVString()
     {
         BuildTranslationDictionary();
-        return Ralriren.Apps.Shared.Localization.Translator.Dictionary.ToCSVString();
+        return Ralriren.Apps.Shared.Translator.Dictionary.ToCSVString();
     }
 
     public static (Dictionary<string, string>, Dictionary<string, string>, Dictionary<string, string>) FullList()
     {
         BuildTranslationDictionary();
-        return (Ralriren.Apps.Shared.Localization.Translator.Dictionary.English,
-                Ralriren.Apps.Shared.Localization.Translator.Dictionary.French,
-                Ralriren.Apps.Shared.Localization.Translator.Dictionary.Spanish);
+        return (Ralriren.Apps.Shared.Translator.Dictionary.English,
+                Ralriren.Apps.Shared.Translator.Dictionary.French,
+                Ralriren.Apps.Shared.Translator.Dictionary.Spanish);
     }
 }

@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Content.PM;
+#endif
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Logging;
 using Microsoft.Maui.ApplicationModel;
@@ -256,6 +258,7 @@ namespace Ralriren.Apps.Shared.Utilities
             }
         }
         
+#if ANDROID
         public static void LockPortraitOrientation()
         {
             if(Platform.CurrentActivity == null)
@@ -287,5 +290,6 @@ namespace Ralriren.Apps.Shared.Utilities
             // Unspecified lets the system pick the orientation again, which undoes either lock.
             Platform.CurrentActivity.RequestedOrientation = ScreenOrientation.Unspecified;
         }
+#endif
     }
 }

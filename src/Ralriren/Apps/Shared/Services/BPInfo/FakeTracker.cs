@@ -67,10 +67,10 @@ public class FakeTracker
     /// </summary>
     public bool bCanDemo;
 
-    public FakeTracker(DateTime dtStart, bool CanDemo)
+    public FakeTracker(DateTime dtStart, bool isCanadaDemo)
     {
         this.dtStart = dtStart;
-        bCanDemo = CanDemo;
+        bCanDemo = isCanadaDemo;
     }
 
     /// <summary>
@@ -413,9 +413,9 @@ public class FakeTracker
         {
             var turnsDU = new TurnsDisplayUnits(
                 settings.RadiusUnitMetric
-                    ? TurnsDistanceUnit.Meters
-                    : TurnsDistanceUnit.Feet,
-                TimeUnit.Minutes,
+                    ? TurnsDistanceUnit.Metric
+                    : TurnsDistanceUnit.Imperial,
+                Ralriren.Apps.Shared.Utilities.TimeUnit.Minutes,
                 0
             );
 
@@ -644,9 +644,9 @@ public class FakeTracker
         {
             var turnsDU = new TurnsDisplayUnits(
                 settings.RadiusUnitMetric
-                    ? TurnsDistanceUnit.Meters
-                    : TurnsDistanceUnit.Feet,
-                TimeUnit.Minutes,
+                    ? TurnsDistanceUnit.Metric
+                    : TurnsDistanceUnit.Imperial,
+                Ralriren.Apps.Shared.Utilities.TimeUnit.Minutes,
                 0
             );
 

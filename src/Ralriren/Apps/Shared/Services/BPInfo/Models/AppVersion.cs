@@ -42,9 +42,14 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
 
       try
       {
+#if ANDROID
         var pInfo = new AndroidPackageInfo();
         sBuild = pInfo.Build;
         sDisplay = pInfo.Display;
+#else
+        sBuild = Microsoft.Maui.ApplicationModel.AppInfo.Current.BuildString;
+        sDisplay = Microsoft.Maui.ApplicationModel.AppInfo.Current.VersionString;
+#endif
       }
       catch (Exception ex)
       {

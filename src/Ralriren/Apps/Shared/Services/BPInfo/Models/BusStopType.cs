@@ -3,7 +3,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models;
 /// <summary>
 /// Numeric values follow declaration order, so reordering or inserting renumbers members.
 /// </summary>
-public enum BusStopType
+public enum BusStopTypeEnum
 {
     Pickup,
     Dropoff,
@@ -12,5 +12,6 @@ public enum BusStopType
     TransferPickup,
     TransferDropoff,
     WayPoint,
-    TurnaroundPoint
+    TurnaroundPoint,
+    PickupDropoff
 }
