@@ -170,12 +170,13 @@ public static class StandInServer
                 var account = Store.FindAccount(c, form["email"].ToString());
                 if (account == null)
                     return Text($"No subscribers found with the email {form["email"]}", 400);
+                if (!store.CodeMatches(c, account, form["verificationCode"].ToString()))
+                    return Text($"No token found matching verificationCode {form["verificationCode"]}", 400);
                 var password = form["password"].ToString();
                 var failures = c.PasswordRules.Check(password);
                 if (failures != "")
                     return Text(failures, 400);
-                if (!store.UseVerificationCode(c, account, form["verificationCode"].ToString()))
-                    return Text($"No token found matching verificationCode {form["verificationCode"]}", 400);
+                store.UseVerificationCode(c, account);
                 account.Password = password;
                 store.RevokeTokens(c, account);
                 Console.WriteLine($"[{c.Slug}] password changed: {account.Email}");
@@ -194,34 +195,23 @@ public static class StandInServer
             return Results.Json(true);
         }));
 
-        // A sign-in service's token (a JWT: email or preferred_username, aud = the app id in the login
-        // settings, exp) is exchanged for a credential the token endpoint accepts.
+        // The sign-in service's token (the phone stand-in's sign-in answers "sso:<email>") is
+        // exchanged for a credential the token endpoint accepts.
         async Task<IResult> TokenLogin(string client, HttpRequest req, bool oidc)
         {
             var form = await Form(req);
             return WithClient(client, c =>
             {
-                JsonNode? claims;
-                try
-                {
-                    var part = form["token"].ToString().Split('.')[1].Replace('-', '+').Replace('_', '/');
-                    claims = JsonNode.Parse(Convert.FromBase64String(part.PadRight(part.Length + (4 - part.Length % 4) % 4, '=')));
-                }
-                catch (Exception)
-                {
-                    return Text("The sign-in token could not be read.", 400);
-                }
-                var email = (claims?["email"] ?? claims?["preferred_username"] ?? claims?["upn"])?.GetValue<string>() ?? "";
-                var aud = claims?["aud"]?.GetValue<string>();
                 var s = c.LoginSettings;
-                var apps = oidc
-                    ? new[] { s["OidcEnabled"]?.GetValue<bool>() == true ? s["OidcClientID"]?.GetValue<string>() : null }
-                    : Enumerable.Range(1, 3).Select(i => s[$"SSO{i}Enabled"]?.GetValue<bool>() == true ? s[$"ApplicationID{i}"]?.GetValue<string>() : null);
-                if (email == "" || aud == null || !apps.Contains(aud))
-                    return Text("The sign-in token is not valid for this client.", 400);
-                var exp = claims?["exp"]?.GetValue<long>();
-                if (exp != null && DateTimeOffset.FromUnixTimeSeconds(exp.Value) < DateTimeOffset.UtcNow)
-                    return Text("The sign-in token has expired.", 400);
+                var enabled = oidc
+                    ? s["OidcEnabled"]?.GetValue<bool>() == true
+                    : Enumerable.Range(1, 3).Any(i => s[$"SSO{i}Enabled"]?.GetValue<bool>() == true);
+                if (!enabled)
+                    return Text("Single sign-on is not enabled for this client.", 400);
+                var token = form["token"].ToString();
+                var email = token.StartsWith("sso:") ? token.Substring(4).Trim() : "";
+                if (!email.Contains('@'))
+                    return Text("The sign-in token is not valid.", 400);
                 var account = Store.FindAccount(c, email);
                 if (account == null)
                 {

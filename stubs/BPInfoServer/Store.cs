@@ -260,14 +260,10 @@ public class Store
         return code;
     }
 
-    public bool UseVerificationCode(Client client, Account account, string code)
-    {
-        var key = client.Slug + "|" + account.Email.ToLowerInvariant();
-        if (!Codes.TryGetValue(key, out var c) || c.Code != (code ?? "").Trim() || c.Expires < DateTime.UtcNow)
-            return false;
-        Codes.Remove(key);
-        return true;
-    }
+    public bool CodeMatches(Client client, Account account, string code) =>
+        Codes.TryGetValue(client.Slug + "|" + account.Email.ToLowerInvariant(), out var c) && c.Code == (code ?? "").Trim() && c.Expires >= DateTime.UtcNow;
+
+    public void UseVerificationCode(Client client, Account account) => Codes.Remove(client.Slug + "|" + account.Email.ToLowerInvariant());
 
     /// <summary>The last code sent to an address (for tests that cannot read the console).</summary>
     public string? VerificationCodeFor(string slug, string email)

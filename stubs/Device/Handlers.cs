@@ -1,4 +1,4 @@
-// Stands in for the phone: the platform's handlers (no native views: each PlatformView is a plain object) and its MauiContext.
+// Stands in for the phone: the platform's handlers (no native views: each PlatformView is a plain object), its MauiContext and its platform services.
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Animations;
 using Microsoft.Maui.Controls.Internals;
@@ -64,4 +64,22 @@ sealed class PhoneServices : IServiceProvider, IKeyedServiceProvider
 
     public object GetRequiredKeyedService(Type serviceType, object? serviceKey) =>
         GetKeyedService(serviceType, serviceKey) ?? throw new InvalidOperationException($"No service for type '{serviceType}' has been registered.");
+}
+
+/// <summary>The platform's named font sizes ("Small", "Medium"... in XAML), in the phone's points.</summary>
+sealed class PhoneFontSizes : IFontNamedSizeService
+{
+    public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+    {
+        NamedSize.Micro => 10,
+        NamedSize.Small => 14,
+        NamedSize.Medium => 17,
+        NamedSize.Large => 22,
+        NamedSize.Body => 16,
+        NamedSize.Caption => 12,
+        NamedSize.Header => 96,
+        NamedSize.Title => 24,
+        NamedSize.Subtitle => 16,
+        _ => 14,
+    };
 }

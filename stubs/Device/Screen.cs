@@ -143,7 +143,7 @@ public sealed partial class Phone
                         type: enabled && !iv.IsReadOnly ? t => iv.Text = t : null);
                     return;
                 case Picker p:
-                    Add($"picker \"{p.Title}\": {p.SelectedItem switch { null => "(none)", var s => p.ItemDisplayBinding == null ? s.ToString() : p.Items.ElementAtOrDefault(p.SelectedIndex) }}"
+                    Add($"picker \"{p.Title}\": {(p.SelectedIndex >= 0 ? p.Items.ElementAtOrDefault(p.SelectedIndex) : "(none)")}"
                         + " — " + string.Join(", ", p.Items.Select((s, i) => $"{i}:{s}")) + Disabled(enabled),
                         pick: enabled ? i => p.SelectedIndex = i : null);
                     return;
@@ -162,6 +162,10 @@ public sealed partial class Phone
                 case Slider sl:
                     Add($"slider: {sl.Value:0.##} ({sl.Minimum:0.##}..{sl.Maximum:0.##})" + Disabled(enabled),
                         type: enabled ? t => sl.Value = double.Parse(t, CultureInfo.InvariantCulture) : null);
+                    return;
+                case Image img when tap == null:
+                    if (!row && img.Source != null)
+                        sb.AppendLine($"   (image {Source(img.Source)})");
                     return;
                 case ActivityIndicator a:
                     if (a.IsRunning)
@@ -246,6 +250,7 @@ public sealed partial class Phone
                 Label l => TextOf(l),
                 Button b => b.Text,
                 InputView iv => iv.Text,
+                Picker p => p.SelectedIndex >= 0 ? p.Items.ElementAtOrDefault(p.SelectedIndex) : p.Title,
                 _ => null,
             };
             if (!string.IsNullOrWhiteSpace(t))

@@ -266,7 +266,7 @@ namespace Chipmunk.ViewModels
             };
 
             // The ETA page goes second in the list, right after Map, unless ETAs are hidden.
-            if (!ChipmunkSettings.Value.HideETAs)
+            if (!XamSettings.ChipmunkSettings.Value.HideETAs)
             {
                 list.Insert(1, Translations.ETA);
             }

@@ -116,9 +116,7 @@ namespace Ralriren.Apps.Shared.Web
                     request.Content = new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(data));
                     request.Content.Headers.ContentType =
                         new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                    // This adds to the client's default headers, not the request, so every call on
-                    // a shared client appends one more application/json Accept entry.
-                    client.DefaultRequestHeaders.Accept.Add(
+                    request.Headers.Accept.Add(
                         new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
                     requestDelegate?.Invoke(client);
 
@@ -347,7 +345,7 @@ namespace Ralriren.Apps.Shared.Web
                     request.Content = new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(data));
                     request.Content.Headers.ContentType =
                         new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                    client.DefaultRequestHeaders.Accept.Add(
+                    request.Headers.Accept.Add(
                         new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
                     requestDelegate?.Invoke(client);
@@ -426,7 +424,7 @@ namespace Ralriren.Apps.Shared.Web
                     request.Content = new ByteArrayContent(System.Text.Encoding.UTF8.GetBytes(data));
                     request.Content.Headers.ContentType =
                         new System.Net.Http.Headers.MediaTypeHeaderValue("application/json");
-                    client.DefaultRequestHeaders.Accept.Add(
+                    request.Headers.Accept.Add(
                         new System.Net.Http.Headers.MediaTypeWithQualityHeaderValue("application/json"));
 
                     requestDelegate?.Invoke(client);
