@@ -185,9 +185,13 @@ public sealed partial class Phone
                             ViewCell vc => Texts(vc.View),
                             _ => cell.BindingContext?.ToString(),
                         };
-                        Add("row: " + text, enabled && cell.IsEnabled ? () => lv.NotifyRowTapped(index, cell) : null);
-                        if (cell is ViewCell { View: not null } vcell)
-                            Walk(vcell.View, true);
+                        // a tap gesture over the whole row takes the touch before the list does, as on a phone
+                        var rowView = (cell as ViewCell)?.View;
+                        var rowTap = rowView is { IsVisible: true } ? TapOf(rowView) : null;
+                        Add("row: " + text, rowTap ?? (enabled && cell.IsEnabled ? () => lv.NotifyRowTapped(index, cell) : null));
+                        if (rowView is { IsVisible: true })
+                            foreach (var child in ((IVisualTreeElement)rowView).GetVisualChildren().OfType<Element>())
+                                Walk(child, true);
                         foreach (var action in cell.ContextActions)
                             Add($"[{action.Text}] (row action)", () => ((IMenuItemController)action).Activate());
                     }
