@@ -447,8 +447,9 @@ namespace Chipmunk.Views
 			var application = global::Microsoft.Maui.Controls.Application.Current;
 			// Application.Current can be null, for example before the app is set up; then the
 			// lookup goes straight to the throw.
+			// The app's icons are OnPlatform resources; the callers cast the result to ImageSource.
 			if (application != null && application.Resources.TryGetValue(key, out value))
-				return value;
+				return value is OnPlatform<ImageSource> onPlatform ? (ImageSource)onPlatform : value;
 
 			throw new global::System.Collections.Generic.KeyNotFoundException(key);
 		}
