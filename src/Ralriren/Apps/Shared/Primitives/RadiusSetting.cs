@@ -62,7 +62,7 @@ public class RadiusSetting
                 bsrvGuid = s.BusStopRunV,
                 stopName = stopName,
                 stop = new Location(s.Latitude, s.Longitude),
-                schoolStop = stopEta != null && DistanceUtil.LatLongIsValid(stopEta.SchoolLatitude, stopEta.SchoolLongitude)
+                schoolStop = stopEta is not null && DistanceUtil.LatLongIsValid(stopEta.SchoolLatitude, stopEta.SchoolLongitude)
                     ? new Location(stopEta.SchoolLatitude, stopEta.SchoolLongitude)
                     : null,
                 radiusMeters = settings.GetRadiusMeters(s.StudentGuid, s.BusStopRunV, true)

@@ -1,0 +1,87 @@
+using BPInfoServer;
+using Microsoft.AspNetCore.Builder;
+using PhoneStandIn;
+using Xunit;
+
+// The app's state is static (as on a phone): one app runs at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Chipmunk.Tests;
+
+/// <summary>
+/// The app started on the phone stand-in against a fresh server stand-in (in-process, free loopback port),
+/// with the phone's stored settings in a folder of its own.
+/// </summary>
+public sealed class OnPhone : IAsyncDisposable
+{
+    public WebApplication Server { get; private set; } = null!;
+    public string Url { get; private set; } = "";
+    public string Data { get; } = Directory.CreateTempSubdirectory("chipmunk-phone").FullName;
+    public Phone Phone { get; private set; } = null!;
+
+    public static async Task<OnPhone> Start()
+    {
+        var on = new OnPhone();
+        on.Server = await StandInServer.StartAsync("http://127.0.0.1:0");
+        on.Url = on.Server.Urls.First();
+        on.Boot();
+        return on;
+    }
+
+    /// <summary>Starts the app (again) with the same stored settings.</summary>
+    public void Boot()
+    {
+        Phone?.Quit();
+        Phone = Phone.Start(new[] { "--api", Url, "--data", Data });
+    }
+
+    public string Screen => Phone.DialogShown ?? Phone.Screen();
+
+    /// <summary>Runs a command, or answers the dialog shown; returns the screen.</summary>
+    public string Do(string line) => Phone.Do(line);
+
+    /// <summary>Taps the first element whose line says text.</summary>
+    public string Tap(string text) => Phone.Do($"tap {Phone.Find(text)}");
+
+    public string Type(string field, string text) => Phone.Do($"type {Phone.Find(field)} {text}");
+
+    /// <summary>Picks the choice of the first picker whose line says field.</summary>
+    public string Pick(string field, string choice)
+    {
+        var line = Phone.Screen().Split('\n').First(l => l.StartsWith(Phone.Find(field) + ". "));
+        var index = System.Text.RegularExpressions.Regex.Match(line, @"(\d+):" + System.Text.RegularExpressions.Regex.Escape(choice)).Groups[1].Value;
+        return Phone.Do($"pick {Phone.Find(field)} {index}");
+    }
+
+    /// <summary>First start: allows notifications, goes through the welcome and the terms to the code entry page.</summary>
+    public void ToQuickCode()
+    {
+        Do("1");
+        Tap("Next");
+        Tap("I Agree");
+    }
+
+    /// <summary>First start through the code entry (a client from the list, its disclaimer accepted) to the login page.</summary>
+    public void ToLogin(string client = "Northbrook DSB")
+    {
+        ToQuickCode();
+        Pick("picker", client);
+        Tap("Next");
+        Do("I Agree");
+    }
+
+    /// <summary>First start to the main page, logged in with email and password.</summary>
+    public string LogIn(string client = "Northbrook DSB", string email = "parent@example.com", string password = "Parent#2024")
+    {
+        ToLogin(client);
+        Type("Email Address", email);
+        Type("Password", password);
+        return Tap("[Login]");
+    }
+
+    public async ValueTask DisposeAsync()
+    {
+        Phone?.Quit();
+        await Server.StopAsync();
+    }
+}
