@@ -65,6 +65,7 @@ public sealed class OnPhone : IAsyncDisposable
     public void ToLogin(string client = "Northbrook DSB")
     {
         ToQuickCode();
+        Phone.WaitFor(client);
         Pick("picker", client);
         Tap("Next");
         Do("I Agree");

@@ -112,7 +112,11 @@ namespace Chipmunk.ViewModels
         /// <summary>
         /// Gets or sets the password requirements string
         /// </summary>
-        public string? PasswordRequirements { get; set; }
+        public string? PasswordRequirements
+        {
+            get => Get<string>();
+            set => Set(value);
+        }
         private bool agreedToCollectionNotice { get; set; }
 
         /// <summary>
