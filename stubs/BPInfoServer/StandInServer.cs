@@ -188,9 +188,7 @@ public static class StandInServer
         {
             c.Accounts.Remove(a);
             store.Links.RemoveAll(l => l.SubscriberGuid == a.SubscriberGuid);
-            store.UserSettings.Remove(a.SubscriberGuid);
             store.Messages.RemoveAll(m => m["SubscriberGuid"]!.GetValue<Guid>() == a.SubscriberGuid);
-            store.RevokeTokens(c, a);
             Console.WriteLine($"[{c.Slug}] account deleted: {a.Email}");
             return Results.Json(true);
         }));

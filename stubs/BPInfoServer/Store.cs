@@ -194,7 +194,8 @@ public class Store
     public List<Client> Clients { get; }
     public DateTime Started { get; } = DateTime.Now;
     public List<Link> Links { get; } = new();
-    public Dictionary<string, (string Slug, string Email, DateTime Expires)> Tokens { get; } = new();
+    // A bearer token is good for the account it was issued to until it expires, even once the account is deleted.
+    public Dictionary<string, (string Slug, Account Account, DateTime Expires)> Tokens { get; } = new();
     public Dictionary<string, (string Code, DateTime Expires)> Codes { get; } = new();   // slug|email
     public Dictionary<Guid, string> UserSettings { get; } = new();                        // raw JSON by subscriber
     public List<JsonObject> Messages { get; } = new();
@@ -232,7 +233,7 @@ public class Store
     public string IssueToken(Client client, Account account)
     {
         var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24));
-        Tokens[token] = (client.Slug, account.Email, DateTime.UtcNow.AddHours(1));
+        Tokens[token] = (client.Slug, account, DateTime.UtcNow.AddHours(1));
         return token;
     }
 
@@ -242,12 +243,12 @@ public class Store
             return null;
         if (!Tokens.TryGetValue(authorization.Substring(7).Trim(), out var t) || t.Slug != client.Slug || t.Expires < DateTime.UtcNow)
             return null;
-        return FindAccount(client, t.Email);
+        return t.Account;
     }
 
     public void RevokeTokens(Client client, Account account)
     {
-        foreach (var key in Tokens.Where(t => t.Value.Slug == client.Slug && t.Value.Email.Equals(account.Email, StringComparison.OrdinalIgnoreCase)).Select(t => t.Key).ToList())
+        foreach (var key in Tokens.Where(t => t.Value.Slug == client.Slug && t.Value.Account == account).Select(t => t.Key).ToList())
             Tokens.Remove(key);
     }
 

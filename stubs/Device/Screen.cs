@@ -164,7 +164,7 @@ public sealed partial class Phone
                         type: enabled ? t => sl.Value = double.Parse(t, CultureInfo.InvariantCulture) : null);
                     return;
                 case Image img when tap == null:
-                    if (!row && img.Source != null)
+                    if (img.Source != null)
                         sb.AppendLine($"   (image {Source(img.Source)})");
                     return;
                 case ActivityIndicator a:
@@ -208,10 +208,18 @@ public sealed partial class Phone
                     }
                     return;
             }
-            var pins = e.GetType().GetProperty("Pins")?.GetValue(e) as IEnumerable;
-            if (pins != null)
+            if (e is Microsoft.Maui.Controls.Maps.Map map)
             {
-                Add("map: " + string.Join("; ", pins.Cast<object>().Select(p => p.GetType().GetProperty("Label")?.GetValue(p))));
+                static string At(Location l) => FormattableString.Invariant($"{l.Latitude:0.#####},{l.Longitude:0.#####}");
+                Add("map: " + string.Join("; ", map.Pins.Select(p => $"{p.Label} ({At(p.Location)})")));
+                foreach (var el in map.MapElements)
+                    sb.AppendLine("   " + el switch
+                    {
+                        Microsoft.Maui.Controls.Maps.Circle c => $"(circle around {At(c.Center)}, radius {c.Radius})",
+                        Microsoft.Maui.Controls.Maps.Polyline l => $"(path of {l.Geopath.Count} points{(l.Geopath.Count > 0 ? $" from {At(l.Geopath[0])} to {At(l.Geopath[^1])}" : "")})",
+                        _ => $"({el.GetType().Name})",
+                    });
+                sb.AppendLine($"   (region {map.VisibleRegion})");
                 return;
             }
             if (tap != null && !row)

@@ -15,10 +15,14 @@ namespace Maui.InAppReviews
         /// <summary>Device stand-in hook: what the store's review sheet answers (a phone shows it: Launched).</summary>
         public static ReviewStatus Answer { get; set; } = ReviewStatus.Launched;
 
-        public Task<ReviewStatus> RequestAsync()
+        /// <summary>Device stand-in hook: the phone asks its user how the review sheet went. Unset, Answer is used.</summary>
+        public static Func<Task<ReviewStatus>> Sheet { get; set; }
+
+        public async Task<ReviewStatus> RequestAsync()
         {
-            Console.WriteLine($"[store] in-app review sheet requested: {Answer}");
-            return Task.FromResult(Answer);
+            var answer = Sheet == null ? Answer : await Sheet();
+            Console.WriteLine($"[store] in-app review sheet requested: {answer}");
+            return answer;
         }
     }
 }

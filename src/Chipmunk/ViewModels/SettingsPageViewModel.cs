@@ -608,10 +608,10 @@ namespace Chipmunk.ViewModels
                 // so a bad tag escapes this method.
                 XamSettings.SchoolStopNotifications.Set(int.Parse(stop));
                 // SchoolStopNotifications is a bit mask: 1 = arrive, 2 = depart, 3 = both, 0 =
-                // none. For example, a stored 3 gives 3 & 1 = 1 and 3 & 2 = 2, so both switches
-                // are on.
-                ArriveSchoolNotifications = (((int)XamSettings.SchoolStopNotifications & 1) > 0);
-                DepartSchoolNotifications = (((int)XamSettings.SchoolStopNotifications & 2) > 0);
+                // none. For example, a tag of 3 gives 3 & 1 = 1 and 3 & 2 = 2, so both switches
+                // are on. Read from the tag: the arrive switch's handler stores its own mask.
+                ArriveSchoolNotifications = ((int.Parse(stop) & 1) > 0);
+                DepartSchoolNotifications = ((int.Parse(stop) & 2) > 0);
 
                 // Tags that start with the wrapper's type name were dropped above. When any were
                 // dropped, the three handlers run again so OneSignal gets fresh tags from the

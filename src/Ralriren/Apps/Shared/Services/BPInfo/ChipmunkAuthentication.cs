@@ -86,7 +86,8 @@ public class ChipmunkAuthentication
     }
 
     /// <summary>
-    /// Deletes the logged-in account on the server.
+    /// Deletes the logged-in account on the server. The token is kept: the caller then deletes the
+    /// account's user settings with it.
     /// </summary>
     public async Task DeleteAccount(string lang)
     {
@@ -95,6 +96,5 @@ public class ChipmunkAuthentication
             await WebRequestor.DeleteAsync(http, service.Url("Account?lang=" + Uri.EscapeDataString(lang ?? "")), CancellationToken.None, bearer);
             return true;
         });
-        service.ForgetToken();
     }
 }
