@@ -36,7 +36,7 @@ public class Student
         SubscriberChildGuid = child.SubscriberChildGuid;
         StudentGuid = child.StudentGuid;
         StudentName = child.FirstName + " " + child.LastName;
-        DisplayGrade = int.TryParse(child.Grade, out _) ? Translations.Grade + " " + child.Grade : child.Grade;
+        DisplayGrade = Translations.Grade + " " + child.Grade;
         Removable = removable;
     }
 
