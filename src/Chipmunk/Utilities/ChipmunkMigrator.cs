@@ -20,7 +20,11 @@ public static class ChipmunkMigrator
     public static async Task<bool> CheckIfChangingClients(AccessCodeVerificationResult result)
     {
         if (XamSettings.DemoMode)
+        {
+            // The demo makes up its own tracker settings: the old client's don't belong to it.
+            App.trackerSettings = null;
             return true;
+        }
 
         if (result == null || !result.AccessCodeValidated)
             return false;
