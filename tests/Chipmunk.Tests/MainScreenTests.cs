@@ -275,7 +275,7 @@ public class MainScreenTests
         typeof(ETARetriever).GetField("_demoTracker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
         await using var on = await OnPhone.Start();
         on.ToQuickCode();
-        on.Type("Entry", "radiusdemo");
+        on.Type("Entry", "radiusdemous");
         on.Tap("[Verify]");
         on.Tap("[Next]");
         on.Type("Email Address", "me@example.com");
@@ -289,6 +289,18 @@ public class MainScreenTests
     }
 
     // ---- rules ----
+
+    [Fact]
+    public async Task DemoCodesEndingOrStartingWithUsAreTheUSDemo()
+    {
+        await using var on = await OnPhone.Start();
+        XamSettings.DemoMode.Set(true);
+        foreach (var (code, canada) in new[] { ("demo", true), ("usdemo", false), ("radiusdemo", true), ("RadiusDemoUS", false) })
+        {
+            XamSettings.QuickCode.Set(code);
+            Assert.Equal(canada, XamSettings.IsCanadaDemo);
+        }
+    }
 
     [Fact]
     public async Task ETAsSortByReasonThenThoseWithAnETAByTimeThenByName()

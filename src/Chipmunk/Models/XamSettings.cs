@@ -261,11 +261,11 @@ public static class XamSettings
     }
 
     /// <summary>
-    /// Demo mode counts as Canadian unless the quick code contains "us", case-insensitively;
+    /// Demo mode counts as Canadian unless the quick code starts or ends with "us", case-insensitively;
     /// "usdemo" and "radiusdemous" give false. QuickCode must not be null when DemoMode is on.
     /// </summary>
     public static bool IsCanadaDemo =>
-        (bool)DemoMode && !QuickCode.Value!.ToLower().Contains("us");
+        (bool)DemoMode && !(QuickCode.Value!.ToLower().StartsWith("us") || QuickCode.Value!.ToLower().EndsWith("us"));
 
     /// <summary>
     /// Requires both a stored value and a non-empty URL; the wrapper converts implicitly to its
