@@ -213,7 +213,7 @@ public class SettingsTests
             (run.Days, run.Start) = ("UMTWRFS", TimeSpan.Zero);
         LogIn(on);
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
-        on.Do("tab 1");
+        MapOnEmma(on);
         Assert.Contains("[Submit] (disabled)", on.Phone.WaitFor("AppRatingPopUp"));
 
         Stars(on, 2);
@@ -226,7 +226,7 @@ public class SettingsTests
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
         on.Boot();
         on.Phone.WaitFor("tabs:");
-        on.Do("tab 1");
+        MapOnEmma(on);
         on.Phone.WaitFor("AppRatingPopUp");
         Stars(on, 5);
         on.Tap("[Submit]");
@@ -238,8 +238,16 @@ public class SettingsTests
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
         on.Boot();
         on.Phone.WaitFor("tabs:");
-        on.Do("tab 1");
+        MapOnEmma(on);
         Assert.DoesNotContain("AppRatingPopUp", on.Screen);
+    }
+
+    /// <summary>The map tab showing Emma (the students are listed in ETA order, which depends on the time).</summary>
+    static void MapOnEmma(OnPhone on)
+    {
+        var screen = on.Do("tab 1");
+        if (!screen.Contains("AppRatingPopUp") && !screen.Contains("[Emma Carter] (tap)"))
+            on.Pick("Select Student", "Emma Carter");
     }
 
     [Fact]
