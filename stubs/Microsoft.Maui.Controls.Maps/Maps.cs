@@ -17,7 +17,6 @@ namespace Microsoft.Maui.Maps
         Distance(double meters) => Meters = meters;
 
         public double Meters { get; }
-        public double Kilometers => Meters / MetersPerKilometer;
         public double Miles => Meters / MetersPerMile;
 
         public static Distance FromMeters(double meters) => new(meters);

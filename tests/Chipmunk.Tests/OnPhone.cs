@@ -53,19 +53,20 @@ public sealed class OnPhone : IAsyncDisposable
         return Phone.Do($"pick {Phone.Find(field)} {index}");
     }
 
-    /// <summary>First start: allows notifications, goes through the welcome and the terms to the code entry page.</summary>
+    /// <summary>First start: allows notifications, goes through the welcome and the terms to the code entry page,
+    /// and waits for its list of organisations.</summary>
     public void ToQuickCode()
     {
         Do("1");
         Tap("Next");
         Tap("I Agree");
+        Phone.WaitFor("Lakeview County");
     }
 
     /// <summary>First start through the code entry (a client from the list, its disclaimer accepted) to the login page.</summary>
     public void ToLogin(string client = "Northbrook DSB")
     {
         ToQuickCode();
-        Phone.WaitFor(client);
         Pick("picker", client);
         Tap("Next");
         Do("I Agree");

@@ -184,6 +184,9 @@ namespace Chipmunk.Models
 
         public static bool operator ==(StudentETA2 a, StudentETA2 s)
         {
+            // Null is equal only to null (compared before any field is read).
+            if (a is null || s is null)
+                return a is null && s is null;
             // BusPath, RouteID, AVLVehicleID and ETAUnavailableReason are not part of this
             // comparison. Expanded is.
             return (a.StudentGuid == s.StudentGuid

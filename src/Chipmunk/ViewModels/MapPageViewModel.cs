@@ -303,7 +303,7 @@ public class MapPageViewModel : PageViewModel
             var currETA = selectedETA as StudentETA2;
             // A null ServicedTime compares as false here, so the Value access below only runs when
             // a time exists.
-            if (currETA is not null && currETA.ServicedTime < DateTime.Now)
+            if (currETA != null && currETA.ServicedTime < DateTime.Now)
             {
                 CheckAndOpenAppRatingModal(currETA.ServicedTime!.Value);
             }
