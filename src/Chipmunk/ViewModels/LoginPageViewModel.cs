@@ -195,7 +195,7 @@ namespace Chipmunk.ViewModels
                         return;
                     }
 
-                    // A wrong password throws with the server's text, shown by the catch below.
+                    // A wrong email or password returns false, shown as LoginFailed.
                     if (!await App.Authentication.Login(email, password, Translator.GetDefaultLanguageId()))
                     {
                         Logger.Log("LoginAttempt", "Failed");
@@ -257,11 +257,10 @@ namespace Chipmunk.ViewModels
                     return;
                 }
 
-                // The sign-in leaves the token and the login method in secure storage. The
-                // account the server answers with is kept as the saved login, as for OIDC.
+                // The sign-in leaves the token and the login method in secure storage;
+                // SSOTokenLogin keeps the account the server answers with as the saved login.
                 string accessToken = await SecureStorage.GetAsync("AccessToken");
-                SSOTokenLoginResponse response = await App.BPInfoService.SSOTokenLogin(Translator.GetDefaultLanguageId(), accessToken);
-                await CredentialStore.StoreAsync(Constants.Get.ServiceName, new UserCredential(response.Username, response.Password));
+                await App.BPInfoService.SSOTokenLogin(Translator.GetDefaultLanguageId(), accessToken);
 
                 Logger.Log("AzureADLoginAttempt", "Success");
                 await OpenMainPage();
