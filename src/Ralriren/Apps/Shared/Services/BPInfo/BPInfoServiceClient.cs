@@ -113,20 +113,11 @@ public class BPInfoServiceClient
     };
 
     /// <summary>
-    /// Runs a call with the bearer token; a refused token (e.g. the server forgot it) is replaced
-    /// once.
+    /// Runs a call with the bearer token.
     /// </summary>
     internal async Task<T> Authorized<T>(Func<Action<HttpClient>, Task<T>> call)
     {
-        try
-        {
-            return await call(Bearer(await Token()));
-        }
-        catch (UnauthorizedRequestException)
-        {
-            ForgetToken();
-            return await call(Bearer(await Token()));
-        }
+        return await call(Bearer(await Token()));
     }
 
     Task<T> GetAuthorized<T>(string path) =>
