@@ -16,9 +16,6 @@ namespace CommunityToolkit.Maui.Behaviors
         public static readonly BindableProperty CommandProperty =
             BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(EventToCommandBehavior));
 
-        public static readonly BindableProperty CommandParameterProperty =
-            BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(EventToCommandBehavior));
-
         public string EventName
         {
             get => (string)GetValue(EventNameProperty);
@@ -29,12 +26,6 @@ namespace CommunityToolkit.Maui.Behaviors
         {
             get => (ICommand)GetValue(CommandProperty);
             set => SetValue(CommandProperty, value);
-        }
-
-        public object CommandParameter
-        {
-            get => GetValue(CommandParameterProperty);
-            set => SetValue(CommandParameterProperty, value);
         }
 
         EventInfo eventInfo;
@@ -65,9 +56,8 @@ namespace CommunityToolkit.Maui.Behaviors
 
         void OnEvent(object sender, object eventArgs)
         {
-            var parameter = CommandParameter ?? eventArgs;
-            if (Command?.CanExecute(parameter) == true)
-                Command.Execute(parameter);
+            if (Command?.CanExecute(eventArgs) == true)
+                Command.Execute(eventArgs);
         }
     }
 

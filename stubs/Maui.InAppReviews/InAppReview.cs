@@ -12,15 +12,12 @@ namespace Maui.InAppReviews
     {
         public static IInAppReview Current { get; } = new InAppReview();
 
-        /// <summary>Device stand-in hook: what the store's review sheet answers (a phone shows it: Launched).</summary>
-        public static ReviewStatus Answer { get; set; } = ReviewStatus.Launched;
-
-        /// <summary>Device stand-in hook: the phone asks its user how the review sheet went. Unset, Answer is used.</summary>
+        /// <summary>Device stand-in hook: the phone asks its user how the review sheet went. Unset, the sheet shows (Launched).</summary>
         public static Func<Task<ReviewStatus>> Sheet { get; set; }
 
         public async Task<ReviewStatus> RequestAsync()
         {
-            var answer = Sheet == null ? Answer : await Sheet();
+            var answer = Sheet == null ? ReviewStatus.Launched : await Sheet();
             Console.WriteLine($"[store] in-app review sheet requested: {answer}");
             return answer;
         }

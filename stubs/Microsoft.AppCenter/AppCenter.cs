@@ -8,8 +8,6 @@ namespace Microsoft.AppCenter
         /// <summary>appSecret is "platform=secret;..." as the SDK takes it.</summary>
         public static void Start(string appSecret, params Type[] services)
         {
-            if (string.IsNullOrEmpty(appSecret))
-                throw new ArgumentException("App Center secret is empty", nameof(appSecret));
             foreach (var service in services)
                 started.Add(service);
             Write("started " + string.Join(", ", services.Select(s => s.Name)));

@@ -46,21 +46,22 @@ namespace Microsoft.Maui.Maps
         public MapSpan(Location center, double latitudeDegrees, double longitudeDegrees)
         {
             Center = center;
-            LatitudeDegrees = Math.Min(latitudeDegrees, 90.0);
-            LongitudeDegrees = Math.Min(longitudeDegrees, 180.0);
+            this.latitudeDegrees = Math.Min(latitudeDegrees, 90.0);
+            this.longitudeDegrees = Math.Min(longitudeDegrees, 180.0);
         }
 
+        readonly double latitudeDegrees;
+        readonly double longitudeDegrees;
+
         public Location Center { get; }
-        public double LatitudeDegrees { get; }
-        public double LongitudeDegrees { get; }
 
         /// <summary>Half the shorter side of the span.</summary>
         public Distance Radius
         {
             get
             {
-                double latMeters = LatitudeDegrees * MetersPerDegreeLatitude;
-                double lonMeters = LongitudeDegrees * MetersPerDegreeLatitude * Math.Cos(Distance.DegToRad(Center.Latitude));
+                double latMeters = latitudeDegrees * MetersPerDegreeLatitude;
+                double lonMeters = longitudeDegrees * MetersPerDegreeLatitude * Math.Cos(Distance.DegToRad(Center.Latitude));
                 return Distance.FromMeters(Math.Min(latMeters, lonMeters) / 2);
             }
         }

@@ -15,8 +15,6 @@ namespace OneSignalSDK.DotNet
 
         public static void Initialize(string appId)
         {
-            if (string.IsNullOrEmpty(appId))
-                throw new ArgumentException("OneSignal app id is empty", nameof(appId));
             AppId = appId;
             // The subscription id is made once per install and kept, as the SDK does.
             if (Store.Get("subscription_id") == null)
