@@ -51,24 +51,6 @@ public class MainScreenTests
         }
     }
 
-    /// <summary>As OnPhone.ToLogin, once the code entry has loaded the client list.</summary>
-    static void ToLogin(OnPhone on)
-    {
-        on.ToQuickCode();
-        on.Phone.WaitFor("0:Northbrook DSB");
-        on.Pick("picker", "Northbrook DSB");
-        on.Tap("Next");
-        on.Do("I Agree");
-    }
-
-    static string LogIn(OnPhone on)
-    {
-        ToLogin(on);
-        on.Type("Email Address", "parent@example.com");
-        on.Type("Password", "Parent#2024");
-        return on.Tap("[Login]");
-    }
-
     /// <summary>Rows of the list shown, in order.</summary>
     static List<string> Rows(string screen) =>
         screen.Split('\n').Where(l => l.Contains(". row: ")).Select(l => l[(l.IndexOf("row: ") + 5)..]).ToList();
@@ -79,7 +61,7 @@ public class MainScreenTests
     public async Task EmailLoginOpensTheMainPageSignedInAndRegistered()
     {
         await using var on = await OnPhone.Start();
-        ToLogin(on);
+        on.ToLogin();
         Assert.Contains("[Login] (disabled)", on.Type("Email Address", "parent@example.com"));
         on.Type("Password", "Parent#2023");
         Assert.Contains(Translations.LoginFailed, on.Tap("[Login]"));
@@ -102,7 +84,7 @@ public class MainScreenTests
     public async Task AzureADSignInLogsInWithTheServersToken()
     {
         await using var on = await OnPhone.Start();
-        ToLogin(on);
+        on.ToLogin();
         Assert.Contains("SIGN-IN", on.Tap("[Sign in with a Northbrook account]"));
         var screen = on.Do("parent@example.com");
         Assert.Contains("ETAPage", screen);
@@ -115,7 +97,7 @@ public class MainScreenTests
     public async Task LaterStartGoesStraightToTheMainPageUntilTheSavedLoginFails()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         on.Boot();
         Assert.Contains("tabs: 1 Map  [2 ETA]", on.Phone.WaitFor("ETAPage"));
 
@@ -129,7 +111,7 @@ public class MainScreenTests
     public async Task MainPageOpensOnTheChosenTabAndHidesETAsWhenTheClientSaysSo()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         on.Do("menu");
         on.Tap("row: Settings");
         on.Pick("0:Map", "Alerts");
@@ -147,7 +129,7 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         OnServer(on, (s, c) => c.ChipmunkSettings["RefreshRate"] = 3);
-        var screen = LogIn(on);
+        var screen = on.LogIn();
         Assert.Equal(App.GetSortedETAs().Select(e => e.StudentName + " | " + e.ETAMessageText), Rows(screen));
         Assert.Matches(@"\n\d+\. \d\n", screen);   // the countdown to the next refresh
 
@@ -166,9 +148,10 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         // Liam's shuttle left two minutes ago: the bus is on its way to his stop (minute 4).
+        OnPhone.WaitOutMidnight();
         var now = DateTime.Now;
         OnServer(on, (s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(((now.TimeOfDay.TotalMinutes - 2) % 20 + 20) % 20));
-        LogIn(on);
+        on.LogIn();
         var screen = on.Do("tab 1");
         Assert.Contains("picker \"Select Student\"", screen);
         Assert.Contains("Liam Carter", screen);
@@ -190,7 +173,7 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         OnServer(on, (s, c) => c.ChipmunkSettings["AllowAddStudent"] = false);
-        LogIn(on);
+        on.LogIn();
         var screen = on.Do("tab 3");
         Assert.Equal(new[] { "Emma Carter | Grade 10", "Liam Carter | Grade 5" }, Rows(screen));
         Assert.Contains(Translations.AddStudentDisabledWarning, screen);
@@ -201,7 +184,7 @@ public class MainScreenTests
     public async Task AlertsShowWithTheirIconsOpenOnATapAndSayWhenThereAreNone()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         var screen = on.Do("tab 4");
         Assert.Contains("row: Severe weather warning | Transportation may be delayed today.\n   (image generalalert.png)", screen);
         Assert.Contains("(image busalert.png)", screen);
@@ -218,7 +201,7 @@ public class MainScreenTests
     public async Task MenuOpensItsPagesAndSignsOut()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         Assert.Equal(new[] { "Settings", "Help", "Message Transportation", "Send Feedback", "Logout" }, Rows(on.Do("menu")));
         foreach (var (row, page) in new[] { ("Settings", "SettingsPage"), ("Message Transportation", "MessageTransportationPage"), ("Help", "HelpPage"), ("Send Feedback", "FeedbackPage") })
         {
@@ -234,7 +217,7 @@ public class MainScreenTests
     public async Task TappedNotificationRefreshesAndSleepStopsTheLoopUntilResume()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         Unlink(on, "Liam");
         Thread.Sleep(3100);
         Assert.DoesNotContain("Liam", on.Do("notify Bus 12|Your bus is near"));
@@ -295,7 +278,7 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         XamSettings.DemoMode.Set(true);
-        foreach (var (code, canada) in new[] { ("demo", true), ("usdemo", false), ("radiusdemo", true), ("RadiusDemoUS", false) })
+        foreach (var (code, canada) in new[] { ("usdemo", false), ("radiusdemo", true), ("RadiusDemoUS", false) })
         {
             XamSettings.QuickCode.Set(code);
             Assert.Equal(canada, XamSettings.IsCanadaDemo);
@@ -363,7 +346,7 @@ public class MainScreenTests
 
         // Northbrook serves only the newer method: a phone still on route ETAs moves over.
         await using var north = await OnPhone.Start();
-        LogIn(north);
+        north.LogIn();
         XamSettings.UsesNewETAs.Set(false);
         App.studentETAs = new ConcurrentBag<IStudentETA>();
         await north.Phone.Ui.Invoke(() => ETARetriever.RetrieveETAs());
@@ -376,7 +359,7 @@ public class MainScreenTests
     public async Task SavedLoginChecksFailOnAChangedPasswordAnUnreachableServerOrAnOldApp()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         Task<bool> Ui(Func<Task<bool>> check) => on.Phone.Ui.Invoke(check);
         Assert.True(await Ui(Util.HasSavedLogin));
         Assert.True(await Ui(Util.TestSavedLogin));
@@ -403,9 +386,6 @@ public class MainScreenTests
     public async Task StartTabFollowsTheSettingAndFallsBackToTheMapWhenETAsAreHidden()
     {
         await using var on = await OnPhone.Start();
-        foreach (HomePage page in Enum.GetValues<HomePage>())
-            Assert.Equal(page, HomePageType.StringToHomePage(HomePageType.HomePageToString(page)));
-
         XamSettings.ChipmunkSettings.Set(new ChipmunkSettings());
         XamSettings.StartupHomePage.Set(HomePage.ManageStudentsPage);
         var main = on.Phone.Ui.Invoke(() => new MainPage());

@@ -53,32 +53,42 @@ public sealed class OnPhone : IAsyncDisposable
         return Phone.Do($"pick {Phone.Find(field)} {index}");
     }
 
-    /// <summary>First start: allows notifications, goes through the welcome and the terms to the code entry page,
-    /// and waits for its list of organisations.</summary>
-    public void ToQuickCode()
+    /// <summary>First start: answers the notifications question (allows them), goes through the welcome and the
+    /// terms to the code entry page, and waits for its list of organisations.</summary>
+    public void ToQuickCode(string notifications = "Allow")
     {
-        Do("1");
+        Do(notifications);
         Tap("Next");
         Tap("I Agree");
         Phone.WaitFor("Lakeview County");
     }
 
-    /// <summary>First start through the code entry (a client from the list, its disclaimer accepted) to the login page.</summary>
-    public void ToLogin(string client = "Northbrook DSB")
+    /// <summary>First start through the code entry (a client from the list, its disclaimer if any accepted) to the login page.</summary>
+    public void ToLogin(string client = "Northbrook DSB", string notifications = "Allow")
     {
-        ToQuickCode();
+        ToQuickCode(notifications);
         Pick("picker", client);
         Tap("Next");
-        Do("I Agree");
+        if (Phone.DialogShown != null)
+            Do("I Agree");
     }
 
     /// <summary>First start to the main page, logged in with email and password.</summary>
-    public string LogIn(string client = "Northbrook DSB", string email = "parent@example.com", string password = "Parent#2024")
+    public string LogIn(string client = "Northbrook DSB", string email = "parent@example.com", string password = "Parent#2024", string notifications = "Allow")
     {
-        ToLogin(client);
+        ToLogin(client, notifications);
         Type("Email Address", email);
         Type("Password", password);
         return Tap("[Login]");
+    }
+
+    /// <summary>The server's runs start each day afresh: a test that sets a run to start about now waits from
+    /// 23:58 until 00:02:30, so the trip neither starts the day before nor crosses midnight.</summary>
+    public static void WaitOutMidnight()
+    {
+        var clear = DateTime.Today.AddDays(DateTime.Now.Hour == 23 ? 1 : 0).AddMinutes(2.5);
+        if (clear - DateTime.Now < TimeSpan.FromMinutes(4.5))
+            Thread.Sleep(clear - DateTime.Now > TimeSpan.Zero ? clear - DateTime.Now : TimeSpan.Zero);
     }
 
     public async ValueTask DisposeAsync()

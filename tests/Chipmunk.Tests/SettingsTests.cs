@@ -21,26 +21,9 @@ public class SettingsTests
     static Account Parent(OnPhone on, string client = "northbrook") =>
         StoreOf(on).Clients.First(c => c.Slug == client).Accounts.First(a => a.Email == "parent@example.com");
 
-    /// <summary>First start to the main page; notifications allowed or not at the first question.</summary>
-    static void LogIn(OnPhone on, string client = "Northbrook DSB", string password = "Parent#2024", string notifications = "Allow")
-    {
-        on.Do(notifications);
-        on.Tap("Next");
-        on.Tap("I Agree");
-        on.Phone.WaitFor("1:Lakeview County");
-        on.Pick("picker", client);
-        on.Tap("[Next]");
-        if (on.Phone.DialogShown != null)
-            on.Do("I Agree");
-        on.Type("Email Address", "parent@example.com");
-        on.Type("Password", password);
-        on.Tap("[Login]");
-    }
-
     static void LogInToDemo(OnPhone on)
     {
         on.ToQuickCode();
-        on.Phone.WaitFor("1:Lakeview County");
         on.Type("Entry", "demo");
         on.Tap("[Verify]");
         on.Phone.WaitFor("[Next]");
@@ -70,7 +53,7 @@ public class SettingsTests
     public async Task SettingsAreSavedAndHoldAfterARestart()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on, notifications: "Don't allow");
+        on.LogIn(notifications: "Don't allow");
         OpenMenu(on, "Settings");
         Assert.Contains("Email: parent@example.com", on.Screen);
 
@@ -128,7 +111,7 @@ public class SettingsTests
     public async Task DeletedAccountLosesItsSettingsAndSavedLoginAndCanNoLongerLogIn()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         Guid subscriber = Parent(on).SubscriberGuid;
         Assert.True(StoreOf(on).UserSettings.ContainsKey(subscriber));
         OpenMenu(on, "Settings");
@@ -159,7 +142,7 @@ public class SettingsTests
     public async Task MessageGoesToTheChosenStudentsAndTheConversationShowsNewestFirst()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         OpenMenu(on, "Message Transportation");
         var messages = StoreOf(on).Messages;
 
@@ -211,7 +194,7 @@ public class SettingsTests
         var emma = northbrook.Students.First(s => s.FirstName == "Emma");
         foreach (var run in northbrook.Runs.Where(r => emma.Stops.Any(st => st.RunId == r.RunId)))
             (run.Days, run.Start) = ("UMTWRFS", TimeSpan.Zero);
-        LogIn(on);
+        on.LogIn();
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
         MapOnEmma(on);
         Assert.Contains("[Submit] (disabled)", on.Phone.WaitFor("AppRatingPopUp"));
@@ -254,7 +237,7 @@ public class SettingsTests
     public async Task FeedbackAfterLoginCarriesTheAccountTheChoicesAndTheDevice()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on);
+        on.LogIn();
         OpenMenu(on, "Send Feedback");
         on.Pick("0:Push Notifications", "ETAs");
         on.Type("Editor", "The bus came early today");
@@ -313,7 +296,7 @@ public class SettingsTests
 
         // Lakeview's parent has one student: a category that needs one picks her.
         await using var on = await OnPhone.Start();
-        LogIn(on, "Lakeview County", "Lakeview#2024");
+        on.LogIn("Lakeview County", password: "Lakeview#2024");
         OpenMenu(on, "Send Feedback");
         on.Pick("0:Push Notifications", "ETAs");
         Assert.Contains("picker \"Student\": Olivia Jones", on.Screen);
@@ -333,7 +316,7 @@ public class SettingsTests
     public async Task OlderETANotificationChoicesGoToOneSignalTagsAndAreReadBackFromThem()
     {
         await using var on = await OnPhone.Start();
-        LogIn(on, "Lakeview County", "Lakeview#2024");
+        on.LogIn("Lakeview County", password: "Lakeview#2024");
         OpenMenu(on, "Settings");
         on.Pick("0:Off", Translations.ETANotification5);
         Toggle(on, "Depart school notifications");

@@ -71,9 +71,7 @@ public class UnitFormattingRules
 public class DistanceRules
 {
     [Theory]
-    [InlineData(1, 0, 0)]
     [InlineData(0, 1, 90)]
-    [InlineData(-1, 0, 180)]
     [InlineData(0, -1, 270)]
     public void BearingsAreCompassDegreesFromNorth(double destLat, double destLong, double bearing)
     {

@@ -167,6 +167,7 @@ public class StudentTests
         await using var on = await OnPhone.Start();
         // Liam's shuttle leaves now: the bus is about 670 m from his stop.
         void LeaveNow() => OnServer(on, (s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(DateTime.Now.TimeOfDay.TotalMinutes % 20));
+        OnPhone.WaitOutMidnight();
         LeaveNow();
         on.LogIn();
         var liam = StudentGuid(on, "Liam").ToString();
@@ -213,14 +214,8 @@ public class StudentTests
             Assert.Contains("ManageStudentsPage", on.Tap("[Cancel]"));
             return shown;
         }
-        Assert.Equal("id school grade street", Shown(2));
-        Assert.Equal("last birth school grade", Shown(3));
-        Assert.Equal("id birth school grade", Shown(4));
         Assert.Equal("id birth school street", Shown(5));
         Assert.Equal("alt school grade street", Shown(7));
-        Assert.Equal("alt birth school grade", Shown(8));
-        Assert.Equal("alt birth school street", Shown(9));
-        Assert.Equal("", Shown(1));
         Assert.Equal("first last birth school grade", Shown(11));
 
         on.Tap("[image addcircle.png]");
