@@ -220,7 +220,7 @@ public static class Schedule
     };
 
     /// <summary>General alerts, and school and bus alerts for the account's students.</summary>
-    public static List<object> Alerts(Store store, Client client, List<DistrictStudent> students) =>
+    public static List<object> Alerts(Client client, List<DistrictStudent> students) =>
         client.Alerts.Select((a, i) => (a, i))
             .Where(x => x.a.Type == "General"
                 || (x.a.Type == "School" && students.Any(s => s.SchoolId == x.a.SchoolId))
@@ -230,7 +230,6 @@ public static class Schedule
                 Id = new Guid(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(client.Slug + x.i))),
                 x.a.Title,
                 x.a.Message,
-                Posted = store.Started.AddHours(-x.a.PostedHoursAgo),
                 Type = x.a.Type == "School" ? 1 : x.a.Type == "Bus" ? 2 : 0,
             }).ToList();
 

@@ -56,13 +56,8 @@ public static class StandInServer
                 return Results.Json(new
                 {
                     ClientEndpointUrl = $"{req.Scheme}://{req.Host}/clients/{client.Slug}",
-                    ClientEndpointUrlNew = "",
                     ConsortiumFriendlyNameEN = client.NameEN,
                     ConsortiumFriendlyNameFR = client.NameFR,
-                    ExpiryHours = 48,
-                    GreetingMessageEN = client.GreetingEN,
-                    GreetingMessageFR = client.GreetingFR,
-                    DelaysOneSignalAppID = "",
                 });
             }
         });
@@ -125,7 +120,7 @@ public static class StandInServer
                 if (form["grant_type"] != "password" || account == null || password == ""
                     || (password != account.Password && password != account.SsoSecret))
                     return Results.Json(new { error = "invalid_grant", error_description = "The user name or password is incorrect." }, statusCode: 400);
-                return Results.Json(new { access_token = store.IssueToken(c, account), token_type = "bearer", expires_in = 3600, userName = account.Email });
+                return Results.Json(new { access_token = store.IssueToken(c, account), expires_in = 3600 });
             });
         });
 
@@ -272,8 +267,6 @@ public static class StandInServer
                 {
                     s.StudentGuid, l.SubscriberChildGuid, l.SubscriberGuid, s.FirstName, s.LastName, s.StudentID, s.BirthDate,
                     Grade = c.Grades.FirstOrDefault(gr => gr.GradeGuid == s.GradeGuid)?.GradeName ?? "",
-                    School = c.Schools.FirstOrDefault(sc => sc.Id == s.SchoolId)?.Name ?? "",
-                    District = c.NameEN,
                 };
             }).ToList())));
 
@@ -283,7 +276,7 @@ public static class StandInServer
             return removed == 0 ? Text($"No student with subscriberChildGuid {subscriberChildGuid} on this account.", 400) : Results.Json(true);
         }));
 
-        g.MapGet("/Students/{studentGuid:guid}/Information", (string client, Guid studentGuid, string? lang, HttpRequest req) => WithAccount(client, req, (c, a) =>
+        g.MapGet("/Students/{studentGuid:guid}/Information", (string client, Guid studentGuid, HttpRequest req) => WithAccount(client, req, (c, a) =>
         {
             var s = store.StudentsOf(c, a).FirstOrDefault(st => st.StudentGuid == studentGuid);
             if (s == null)
@@ -293,10 +286,10 @@ public static class StandInServer
             var grade = c.Grades.FirstOrDefault(gr => gr.GradeGuid == s.GradeGuid)?.GradeName ?? "";
             return Results.Json(new
             {
-                studentInfo = new { s.FirstName, s.LastName, School = c.Schools.FirstOrDefault(sc => sc.Id == s.SchoolId)?.Name ?? "", District = c.Name(lang ?? ""), Grade = grade },
+                studentInfo = new { s.FirstName, s.LastName, School = c.Schools.FirstOrDefault(sc => sc.Id == s.SchoolId)?.Name ?? "", Grade = grade },
                 studentPickupStops = trips.ToSchool,
                 studentDropoffStops = trips.FromSchool,
-                studentAddresses = s.Addresses.Select(ad => new { AddressTitle = ad.Title, ad.Apt, ad.StreetNum, ad.StreetName, ad.Municipality, ad.Prov, ad.PC, LocationID = "" }).ToList(),
+                studentAddresses = s.Addresses.Select(ad => new { AddressTitle = ad.Title, ad.Apt, ad.StreetNum, ad.StreetName, ad.Municipality, ad.Prov, ad.PC }).ToList(),
                 studentScans = c.Setting("ShowStudentScans") ? Schedule.Scans(c, s, now) : new List<object>(),
             });
         }));
@@ -331,9 +324,9 @@ public static class StandInServer
                 foreach (var s in students)
                     store.Messages.Add(new JsonObject
                     {
-                        ["ChipmunkMessageGuid"] = Guid.NewGuid(), ["SubscriberGuid"] = a.SubscriberGuid, ["SubscriberEmail"] = a.Email,
+                        ["SubscriberGuid"] = a.SubscriberGuid, ["SubscriberEmail"] = a.Email,
                         ["StudentGuid"] = s.StudentGuid, ["StudentID"] = s.StudentID, ["SentTime"] = body["SentTime"]?.DeepClone() ?? DateTime.Now,
-                        ["Message"] = text, ["AdditionalContent"] = "",
+                        ["Message"] = text,
                     });
                 Console.WriteLine($"[{c.Slug}] message from {a.Email}: {text}");
                 return Results.Json(true);
@@ -350,7 +343,7 @@ public static class StandInServer
             {
                 studentETAs = students.Select(s => Schedule.Current(c, s, now, settings)).Where(x => x != null)
                     .Select(x => Schedule.Eta(x!, lang ?? "", c.EtaMethod == "route")).ToList(),
-                alerts = Schedule.Alerts(store, c, students),
+                alerts = Schedule.Alerts(c, students),
             });
         }));
 
@@ -367,7 +360,7 @@ public static class StandInServer
                 return Results.Json(new
                 {
                     studentETAs = students.Select(s => Schedule.Current(c, s, now, settings)).Where(x => x != null).Select(x => Schedule.Eta2(x!, lang ?? "")).ToList(),
-                    alerts = Schedule.Alerts(store, c, students),
+                    alerts = Schedule.Alerts(c, students),
                 });
             });
         });

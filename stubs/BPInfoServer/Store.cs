@@ -19,8 +19,6 @@ public class Client
     public List<AccessCode> AccessCodes { get; set; } = new();
     public string NameEN { get; set; } = "";
     public string NameFR { get; set; } = "";
-    public string GreetingEN { get; set; } = "";
-    public string GreetingFR { get; set; } = "";
     public string DistrictId { get; set; } = "";
     public string EtaMethod { get; set; } = "radius";   // "radius" (ETA2) or "route" (older ETA)
     public JsonObject Version { get; set; } = new();
@@ -39,7 +37,6 @@ public class Client
     public List<Account> Accounts { get; set; } = new();
     public List<AlertSeed> Alerts { get; set; } = new();
 
-    public string Name(string lang) => IsFrench(lang) && NameFR != "" ? NameFR : NameEN;
     public static bool IsFrench(string lang) => (lang ?? "").StartsWith("fr", StringComparison.OrdinalIgnoreCase);
     public int AuthenticationType => AddStudent["StudentAuthenticationType"]?.GetValue<int>() ?? 0;
     public bool Setting(string name) => ChipmunkSettings[name]?.GetValue<bool>() ?? false;
@@ -177,7 +174,6 @@ public class AlertSeed
     public string Type { get; set; } = "General";   // General, School (SchoolId), Bus (RunId)
     public string? SchoolId { get; set; }
     public Guid? RunId { get; set; }
-    public double PostedHoursAgo { get; set; }
 }
 
 public class Link
@@ -192,7 +188,6 @@ public class Store
     public static readonly JsonSerializerOptions Json = new(JsonSerializerDefaults.Web);
 
     public List<Client> Clients { get; }
-    public DateTime Started { get; } = DateTime.Now;
     public List<Link> Links { get; } = new();
     // A bearer token is good for the account it was issued to until it expires, even once the account is deleted.
     public Dictionary<string, (string Slug, Account Account, DateTime Expires)> Tokens { get; } = new();
