@@ -14,7 +14,7 @@ namespace Chipmunk.Views
 		/// Builds the template for one stop row; bindings without a source resolve against the stop
 		/// item that becomes the BindingContext.
 		/// </summary>
-		private View CreateToSchoolStopItem()
+		private View CreateStudentStopView()
 		{
 			// Column 0 is 40 wide for icons and column 1 takes the rest; row 0 holds the time and
 			// location line, row 1 sizes to the details, which collapse when hidden.
@@ -269,8 +269,6 @@ namespace Chipmunk.Views
 
 			return root;
 		}
-
-		private View CreateFromSchoolStopItem() => CreateToSchoolStopItem();
 
         // Row of the student's address list: icon, title and wrapped address text
         private object CreateStudentAddressItem()

@@ -179,7 +179,7 @@ public partial class StudentInfoPage : TabbedPage
 
 		// Each stop list shares its visibility flag with its header label, so a header never shows
 		// without its list.
-		ToSchoolListView = CreateStopList("HasToSchool", "ToSchoolList", CreateToSchoolStopItem);
+		ToSchoolListView = CreateStopList("HasToSchool", "ToSchoolList", CreateStudentStopView);
 
 		var separator = new BoxView
 		{
@@ -197,7 +197,7 @@ public partial class StudentInfoPage : TabbedPage
 		fromSchoolLabel.LineBreakMode = LineBreakMode.WordWrap;
 		fromSchoolLabel.SetBinding(VisualElement.IsVisibleProperty, "HasFromSchool");
 
-		FromSchoolListView = CreateStopList("HasFromSchool", "FromSchoolList", CreateFromSchoolStopItem);
+		FromSchoolListView = CreateStopList("HasFromSchool", "FromSchoolList", CreateStudentStopView);
 
 		var stops = new StackLayout
 		{
