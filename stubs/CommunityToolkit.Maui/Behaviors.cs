@@ -63,14 +63,7 @@ namespace CommunityToolkit.Maui.Behaviors
 
     public class StatusBarBehavior : Behavior<Page>
     {
-        public static readonly BindableProperty StatusBarColorProperty =
-            BindableProperty.Create(nameof(StatusBarColor), typeof(Color), typeof(StatusBarBehavior), Colors.Transparent);
-
         /// <summary>The phone's status bar colour while the page shows (this device has no status bar to paint).</summary>
-        public Color StatusBarColor
-        {
-            get => (Color)GetValue(StatusBarColorProperty);
-            set => SetValue(StatusBarColorProperty, value);
-        }
+        public Color StatusBarColor { get; set; } = Colors.Transparent;
     }
 }

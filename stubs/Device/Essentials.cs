@@ -1,8 +1,7 @@
-// Stands in for the phone: the platform's Essentials services (storage, network, launcher, app/device info, sign-in browser).
+// Stands in for the phone: the platform's Essentials services (storage, network, app/device info, sign-in browser).
 using System.Globalization;
 using System.Reflection;
 using System.Text.Json;
-using Microsoft.Maui.ApplicationModel.Communication;
 using Microsoft.Maui.Authentication;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Networking;
@@ -17,13 +16,9 @@ static class Essentials
     {
         var storage = new PhoneStorage(Path.Combine(dataDir, "phone.json"));
         var info = new PhoneInfo();
-        var open = new PhoneLauncher(phone);
         Set(typeof(Preferences), "SetDefault", storage);
         Set(typeof(SecureStorage), "SetDefault", storage);
         Set(typeof(Connectivity), "SetCurrent", new PhoneConnectivity());
-        Set(typeof(Launcher), "SetDefault", open);
-        Set(typeof(Browser), "SetDefault", open);
-        Set(typeof(Email), "SetDefault", open);
         Set(typeof(AppInfo), "SetCurrent", info);
         Set(typeof(DeviceInfo), "SetCurrent", info);
         Set(typeof(DeviceDisplay), "SetCurrent", info);
@@ -89,8 +84,6 @@ sealed class PhoneStorage : IPreferences, ISecureStorage
             else
                 Store(sharedName)[key] = value switch
                 {
-                    DateTime d => d.ToBinary().ToString(CultureInfo.InvariantCulture),
-                    DateTimeOffset o => o.ToString("O", CultureInfo.InvariantCulture),
                     IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
                     _ => value.ToString()!,
                 };
@@ -105,10 +98,7 @@ sealed class PhoneStorage : IPreferences, ISecureStorage
             if (!Store(sharedName).TryGetValue(key, out text))
                 return defaultValue;
         var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-        object value = type == typeof(DateTime) ? DateTime.FromBinary(long.Parse(text, CultureInfo.InvariantCulture))
-            : type == typeof(DateTimeOffset) ? DateTimeOffset.Parse(text, CultureInfo.InvariantCulture)
-            : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-        return (T)value;
+        return (T)Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 
     public Task<string?> GetAsync(string key)
@@ -142,30 +132,6 @@ sealed class PhoneConnectivity : IConnectivity
     public IEnumerable<ConnectionProfile> ConnectionProfiles => new[] { ConnectionProfile.WiFi };
     public NetworkAccess NetworkAccess => NetworkAccess.Internet;
     public event EventHandler<ConnectivityChangedEventArgs>? ConnectivityChanged { add { } remove { } }
-}
-
-/// <summary>Other apps (dialer, mail, browser): the screen says what would open.</summary>
-sealed class PhoneLauncher : ILauncher, IBrowser, IEmail
-{
-    readonly Phone phone;
-
-    public PhoneLauncher(Phone phone) { this.phone = phone; }
-
-    Task<bool> Open(string what)
-    {
-        phone.Show("opens " + what);
-        return Task.FromResult(true);
-    }
-
-    public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
-    public Task<bool> OpenAsync(Uri uri) => Open(uri.ToString());
-    public Task<bool> OpenAsync(OpenFileRequest request) => Open(request.File?.FullPath ?? "a file");
-    public Task<bool> TryOpenAsync(Uri uri) => Open(uri.ToString());
-    public Task<bool> OpenAsync(Uri uri, BrowserLaunchOptions options) => Open("browser: " + uri);
-    public bool IsComposeSupported => true;
-
-    public Task ComposeAsync(EmailMessage? message) =>
-        Open($"mail to {string.Join(", ", message?.To ?? new())}: {message?.Subject}\n{message?.Body}");
 }
 
 /// <summary>Plain values for the app, the phone and its display.</summary>

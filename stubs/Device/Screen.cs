@@ -6,7 +6,6 @@ using ActivitySamplingResult = System.Diagnostics.ActivitySamplingResult;
 using ActivityContext = System.Diagnostics.ActivityContext;
 using System.Globalization;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace PhoneStandIn;
@@ -28,7 +27,7 @@ public sealed partial class Phone
     public string Print()
     {
         string[] said;
-        lock (Messages)
+        lock (fresh)
         {
             said = fresh.ToArray();
             fresh.Clear();
@@ -150,9 +149,6 @@ public sealed partial class Phone
                 case DatePicker dp:
                     Add($"date: {dp.Date:yyyy-MM-dd}" + Disabled(enabled), type: enabled ? t => dp.Date = DateTime.Parse(t, CultureInfo.InvariantCulture) : null);
                     return;
-                case TimePicker tp:
-                    Add($"time: {tp.Time}" + Disabled(enabled), type: enabled ? t => tp.Time = TimeSpan.Parse(t, CultureInfo.InvariantCulture) : null);
-                    return;
                 case Switch s:
                     Add("switch: " + (s.IsToggled ? "on" : "off") + Disabled(enabled), enabled ? () => s.IsToggled = !s.IsToggled : null);
                     return;
@@ -196,17 +192,6 @@ public sealed partial class Phone
                             Add($"[{action.Text}] (row action)", () => ((IMenuItemController)action).Activate());
                     }
                     return;
-                case ItemsView iv:
-                    foreach (var item in (iv.ItemsSource ?? Array.Empty<object>()).Cast<object>())
-                    {
-                        var view = ItemView(iv, item);
-                        Action? select = iv is SelectableItemsView { SelectionMode: not SelectionMode.None } sv
-                            ? () => sv.SelectedItem = item : null;
-                        Add("item: " + (view == null ? item.ToString() : Texts(view)), select ?? (view == null ? null : TapOf(view)));
-                        if (view != null)
-                            Walk(view, true);
-                    }
-                    return;
             }
             if (e is Microsoft.Maui.Controls.Maps.Map map)
             {
@@ -222,15 +207,11 @@ public sealed partial class Phone
                 sb.AppendLine($"   (region {map.VisibleRegion})");
                 return;
             }
-            if (tap != null && !row)
+            if (tap != null)
             {
                 // a tappable group (a layout, image or box with a tap gesture): one line with its texts
                 Add($"[{Texts(e)}{(e is Image im ? "image " + Source(im.Source) : "")}] (tap)", tap);
                 row = true;
-            }
-            else if (tap != null)
-            {
-                Add($"[{Texts(e)}{(e is Image im ? "image " + Source(im.Source) : "")}] (tap)", tap);
             }
             foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>())
                 Walk(child, row);
@@ -289,23 +270,6 @@ public sealed partial class Phone
             foreach (var t in taps)
                 SendTapped.Invoke(t, new object?[] { v, null });
         };
-    }
-
-    readonly ConditionalWeakTable<object, View> itemViews = new();
-
-    /// <summary>The view a CollectionView shows for an item (made once, from its template).</summary>
-    View? ItemView(ItemsView iv, object item)
-    {
-        var template = iv.ItemTemplate is DataTemplateSelector s ? s.SelectTemplate(item, iv) : iv.ItemTemplate;
-        if (template == null)
-            return null;
-        if (!itemViews.TryGetValue(item, out var view))
-        {
-            view = (View)template.CreateContent();
-            view.BindingContext = item;
-            itemViews.Add(item, view);
-        }
-        return view;
     }
 
     /// <summary>The number of the first element on the screen whose line contains text.</summary>

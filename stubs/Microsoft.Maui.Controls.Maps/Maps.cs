@@ -1,5 +1,4 @@
 // Stand-in for Microsoft.Maui.Maps / Microsoft.Maui.Controls.Maps: a map view that holds its pins, shapes and visible region, with real distance arithmetic.
-using System.Collections.ObjectModel;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices.Sensors;
 using Microsoft.Maui.Graphics;
@@ -17,7 +16,6 @@ namespace Microsoft.Maui.Maps
         Distance(double meters) => Meters = meters;
 
         public double Meters { get; }
-        public double Miles => Meters / MetersPerMile;
 
         public static Distance FromMeters(double meters) => new(meters);
         public static Distance FromKilometers(double kilometers) => new(kilometers * MetersPerKilometer);
@@ -81,23 +79,12 @@ namespace Microsoft.Maui.Controls.Maps
 {
     public class Map : View
     {
-        public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
+        public IList<Pin> Pins { get; } = new List<Pin>();
 
-        public IList<MapElement> MapElements { get; } = new ObservableCollection<MapElement>();
-
-        MapSpan visibleRegion;
+        public IList<MapElement> MapElements { get; } = new List<MapElement>();
 
         /// <summary>The region on screen: where MoveToRegion last put it.</summary>
-        public MapSpan VisibleRegion
-        {
-            get => visibleRegion;
-            private set
-            {
-                OnPropertyChanging();
-                visibleRegion = value;
-                OnPropertyChanged();
-            }
-        }
+        public MapSpan VisibleRegion { get; private set; }
 
         public void MoveToRegion(MapSpan mapSpan)
         {
@@ -108,80 +95,31 @@ namespace Microsoft.Maui.Controls.Maps
 
     public class Pin : Element
     {
-        public static readonly BindableProperty LocationProperty =
-            BindableProperty.Create(nameof(Location), typeof(Location), typeof(Pin));
+        public Location Location { get; set; }
 
-        public static readonly BindableProperty LabelProperty =
-            BindableProperty.Create(nameof(Label), typeof(string), typeof(Pin));
-
-        public Location Location
-        {
-            get => (Location)GetValue(LocationProperty);
-            set => SetValue(LocationProperty, value);
-        }
-
-        public string Label
-        {
-            get => (string)GetValue(LabelProperty);
-            set => SetValue(LabelProperty, value);
-        }
+        public string Label { get; set; }
     }
 
     public abstract class MapElement : Element
     {
-        public static readonly BindableProperty StrokeColorProperty =
-            BindableProperty.Create(nameof(StrokeColor), typeof(Color), typeof(MapElement), Colors.Black);
+        public Color StrokeColor { get; set; } = Colors.Black;
 
-        public static readonly BindableProperty StrokeWidthProperty =
-            BindableProperty.Create(nameof(StrokeWidth), typeof(float), typeof(MapElement), 5f);
-
-        public Color StrokeColor
-        {
-            get => (Color)GetValue(StrokeColorProperty);
-            set => SetValue(StrokeColorProperty, value);
-        }
-
-        public float StrokeWidth
-        {
-            get => (float)GetValue(StrokeWidthProperty);
-            set => SetValue(StrokeWidthProperty, value);
-        }
+        public float StrokeWidth { get; set; } = 5f;
     }
 
     public class Circle : MapElement
     {
-        public static readonly BindableProperty CenterProperty =
-            BindableProperty.Create(nameof(Center), typeof(Location), typeof(Circle));
+        public Location Center { get; set; }
 
-        public static readonly BindableProperty RadiusProperty =
-            BindableProperty.Create(nameof(Radius), typeof(Distance), typeof(Circle), default(Distance));
+        public Distance Radius { get; set; }
 
-        public static readonly BindableProperty FillColorProperty =
-            BindableProperty.Create(nameof(FillColor), typeof(Color), typeof(Circle), Colors.Transparent);
-
-        public Location Center
-        {
-            get => (Location)GetValue(CenterProperty);
-            set => SetValue(CenterProperty, value);
-        }
-
-        public Distance Radius
-        {
-            get => (Distance)GetValue(RadiusProperty);
-            set => SetValue(RadiusProperty, value);
-        }
-
-        public Color FillColor
-        {
-            get => (Color)GetValue(FillColorProperty);
-            set => SetValue(FillColorProperty, value);
-        }
+        public Color FillColor { get; set; } = Colors.Transparent;
     }
 
     public class Polyline : MapElement
     {
         /// <summary>The line's points, in order.</summary>
-        public IList<Location> Geopath { get; } = new ObservableCollection<Location>();
+        public IList<Location> Geopath { get; } = new List<Location>();
     }
 }
 

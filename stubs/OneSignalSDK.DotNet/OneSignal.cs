@@ -42,22 +42,12 @@ namespace OneSignalSDK.DotNet
         }
     }
 
-    /// <summary>What the SDK keeps on the phone: in MAUI Preferences when the device has them, else in memory.</summary>
+    /// <summary>What the SDK keeps on the phone, in its MAUI Preferences.</summary>
     internal static class Store
     {
-        static readonly Dictionary<string, string> memory = new();
+        public static string Get(string key) => Preferences.Default.Get<string>("onesignal_" + key, null);
 
-        public static string Get(string key)
-        {
-            try { return Preferences.Default.Get<string>("onesignal_" + key, null); }
-            catch (NotImplementedException) { return memory.GetValueOrDefault(key); }
-        }
-
-        public static void Set(string key, string value)
-        {
-            try { Preferences.Default.Set("onesignal_" + key, value); }
-            catch (NotImplementedException) { memory[key] = value; }
-        }
+        public static void Set(string key, string value) => Preferences.Default.Set("onesignal_" + key, value);
     }
 }
 

@@ -54,12 +54,6 @@ namespace Chipmunk.Controls
             };
         }
 
-        /// <summary>Puts the keyboard focus in the entry.</summary>
-        public void FocusEntry()
-        {
-            entry.Focus();
-        }
-
         void Entry_TextChanged(object sender, TextChangedEventArgs e)
         {
             Text = e.NewTextValue;
@@ -76,15 +70,7 @@ namespace Chipmunk.Controls
             {
                 return;
             }
-            object next = this.FindByName(NextEntryName);
-            if (next is OutlinedEntryControl outlined)
-            {
-                outlined.FocusEntry();
-            }
-            else if (next is VisualElement element)
-            {
-                element.Focus();
-            }
+            (this.FindByName(NextEntryName) as OutlinedEntryControl)?.entry.Focus();
         }
     }
 }

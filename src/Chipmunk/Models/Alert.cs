@@ -16,36 +16,18 @@ public class Alert
 
     public string Message { get; set; }
 
-    public DateTime Posted { get; set; }
-
     public AlertType Type { get; set; }
 
     public Color TitleColor => Colors.Black;
 
     public Color MessageColor => Colors.Black;
 
-    public ImageSource Icon
+    public ImageSource Icon => (OnPlatform<ImageSource>)Application.Current.Resources[Type switch
     {
-        get
-        {
-            string iconName;
-            switch (Type)
-            {
-                case AlertType.School:
-                    iconName = "school_alert";
-                    break;
-                case AlertType.Bus:
-                    iconName = "bus_alert";
-                    break;
-                default:
-                    iconName = "general_alert";
-                    break;
-            }
-
-            object icon = Application.Current.Resources[iconName];
-            return icon is OnPlatform<ImageSource> onPlatform ? onPlatform : icon as ImageSource;
-        }
-    }
+        AlertType.School => "school_alert",
+        AlertType.Bus => "bus_alert",
+        _ => "general_alert"
+    }];
 
     public ICommand ShowAlert => new Command<Alert>(ShowAlertCommand);
 
@@ -59,7 +41,6 @@ public class Alert
         Id = alert.Id;
         Title = alert.Title;
         Message = alert.Message;
-        Posted = alert.Posted;
         Type = alert.Type;
     }
 }

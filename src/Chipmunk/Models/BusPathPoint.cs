@@ -3,23 +3,14 @@ namespace Chipmunk.Models;
 /// <summary>
 /// One timestamped point of the path a bus has driven, as drawn on the map.
 /// </summary>
-public class BusPathPoint
+public class BusPathPoint : Ralriren.Apps.Shared.Services.BPInfo.Models.BusPathPoint
 {
-    public DateTime Time { get; set; }
-
-    public double Latitude { get; set; }
-
-    public double Longitude { get; set; }
-
-    public BusPathPoint(DateTime time, double lat, double lng)
+    public BusPathPoint(DateTime time, double lat, double lng) : base(time, lat, lng)
     {
-        Time = time;
-        Latitude = lat;
-        Longitude = lng;
     }
 
     public BusPathPoint(Ralriren.Apps.Shared.Services.BPInfo.Models.BusPathPoint point)
-        : this(point.Time, point.Latitude, point.Longitude)
+        : base(point.Time, point.Latitude, point.Longitude)
     {
     }
 }

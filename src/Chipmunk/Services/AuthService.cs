@@ -15,7 +15,7 @@ public class AuthService
     /// <summary>
     /// Base address of the Azure AD authority.
     /// </summary>
-    public static string Authority { get; set; } = "https://login.microsoftonline.com/";
+    private const string Authority = "https://login.microsoftonline.com";
 
     private readonly string clientId;
     private readonly string tenantId;
@@ -59,7 +59,7 @@ public class AuthService
     {
         try
         {
-            var authorizeUrl = new Uri($"{Authority.TrimEnd('/')}/{Uri.EscapeDataString(tenantId)}/oauth2/v2.0/authorize" +
+            var authorizeUrl = new Uri($"{Authority}/{Uri.EscapeDataString(tenantId)}/oauth2/v2.0/authorize" +
                 $"?client_id={Uri.EscapeDataString(clientId)}" +
                 "&response_type=token" +
                 $"&redirect_uri={Uri.EscapeDataString(App.CallbackScheme)}" +

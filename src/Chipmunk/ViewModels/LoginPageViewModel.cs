@@ -118,10 +118,6 @@ namespace Chipmunk.ViewModels
             LoginErrorMessage = error;
             // Email login is shown until the client's settings say otherwise.
             EmailLoginVisible = true;
-            AzureAD1LoginVisible = false;
-            AzureAD2LoginVisible = false;
-            AzureAD3LoginVisible = false;
-            LoginEnabled = false;
         }
 
         public async Task OnAppearing()

@@ -6,8 +6,8 @@ namespace Ralriren.Apps.Shared;
 
 /// <summary>
 /// One app setting kept in the phone's preferences under a key, with the value it has until it is
-/// first set. bool, int, long, double, float, DateTime and string values are stored as they are;
-/// any other type (Guid, enums, classes) is stored as JSON text.
+/// first set. bool, int and string values are stored as they are; any other type (Guid, enums,
+/// classes) is stored as JSON text.
 /// </summary>
 public class SettingWrapper<T>
 {
@@ -92,8 +92,5 @@ public class SettingWrapper<T>
         return setting;
     }
 
-    private static bool StoredAsIs =>
-        typeof(T) == typeof(bool) || typeof(T) == typeof(int) || typeof(T) == typeof(long) ||
-        typeof(T) == typeof(double) || typeof(T) == typeof(float) || typeof(T) == typeof(DateTime) ||
-        typeof(T) == typeof(string);
+    private static bool StoredAsIs => typeof(T) == typeof(bool) || typeof(T) == typeof(int) || typeof(T) == typeof(string);
 }

@@ -44,6 +44,6 @@ public static class Translator
     /// </summary>
     public static string Lookup(string english, string french)
     {
-        return Language == Language.French && !string.IsNullOrEmpty(french) ? french : english;
+        return Localization.Translations.ChooseTranslation(null, english, french);
     }
 }

@@ -4,7 +4,6 @@ using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Services.BPInfo;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Ralriren.Apps.Shared.Web;
-using IAppInfo = Ralriren.Apps.Shared.IAppInfo;
 
 namespace Ralriren.Apps.Shared.Services;
 

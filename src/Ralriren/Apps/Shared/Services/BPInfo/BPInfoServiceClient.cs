@@ -2,11 +2,11 @@ using System.Collections.Concurrent;
 using System.Net.Http.Headers;
 using System.Web;
 using Newtonsoft.Json;
+using Ralriren.Apps.Shared.Extensions;
 using Ralriren.Apps.Shared.Security;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
 using Ralriren.Apps.Shared.Services.BPInfo.Responses;
 using Ralriren.Apps.Shared.Web;
-using IAppInfo = Ralriren.Apps.Shared.IAppInfo;
 
 namespace Ralriren.Apps.Shared.Services.BPInfo;
 
@@ -37,24 +37,22 @@ public class BPInfoServiceClient
 
     public static BPInfoServiceClient GetForClientEndpointAPI(HttpClient http, IAppInfo appInfo)
     {
-        return new BPInfoServiceClient(http, appInfo, appInfo.ClientEndpointAPI, Combine(appInfo.ClientEndpointAPI, "api"));
+        return new BPInfoServiceClient(http, appInfo, appInfo.ClientEndpointAPI, (appInfo.ClientEndpointAPI ?? "").AppendUriSubPath("api"));
     }
 
     public static BPInfoServiceClient GetForSpecificClient(HttpClient http, IAppInfo appInfo, string clientUrl)
     {
-        return new BPInfoServiceClient(http, appInfo, clientUrl, Combine(clientUrl, appInfo.RestPath));
+        return new BPInfoServiceClient(http, appInfo, clientUrl, (clientUrl ?? "").AppendUriSubPath(appInfo.RestPath));
     }
 
     public static string GetClientLogoURI(string clientUrl, string restPath, bool ofVert)
     {
-        return Combine(clientUrl, restPath) + "/ClientLogo?vertical=" + (ofVert ? "true" : "false");
+        return (clientUrl ?? "").AppendUriSubPath(restPath) + "/ClientLogo?vertical=" + (ofVert ? "true" : "false");
     }
-
-    static string Combine(string url, string path) => (url ?? "").TrimEnd('/') + "/" + path;
 
     internal string Url(string path) => baseUrl + "/" + path;
 
-    static string Query(string value) => Uri.EscapeDataString(value ?? "");
+    internal static string Query(string value) => Uri.EscapeDataString(value ?? "");
 
     #region tokens
 
@@ -113,15 +111,12 @@ public class BPInfoServiceClient
     };
 
     /// <summary>
-    /// Runs a call with the bearer token.
+    /// Sets the saved user's bearer token on the request's client.
     /// </summary>
-    internal async Task<T> Authorized<T>(Func<Action<HttpClient>, Task<T>> call)
-    {
-        return await call(Bearer(await Token()));
-    }
+    internal async Task<Action<HttpClient>> Bearer() => Bearer(await Token());
 
-    Task<T> GetAuthorized<T>(string path) =>
-        Authorized(bearer => WebRequestor.GetAsync<T>(http, Url(path), CancellationToken.None, bearer));
+    async Task<T> GetAuthorized<T>(string path) =>
+        await WebRequestor.GetAsync<T>(http, Url(path), CancellationToken.None, await Bearer());
 
     Task<T> Get<T>(string path) => WebRequestor.GetAsync<T>(http, Url(path), CancellationToken.None);
 
@@ -191,7 +186,6 @@ public class BPInfoServiceClient
     public async Task<SSOTokenLoginResponse> SSOTokenLogin(string lang, string token)
     {
         SSOTokenLoginResponse response = await TokenLogin("SSOTokenLogin", lang, token);
-        ForgetToken();
         await CredentialStore.StoreAsync(appInfo.ServiceName, new UserCredential(response.Username, HttpUtility.UrlEncode(response.Password)));
         return response;
     }
@@ -236,18 +230,14 @@ public class BPInfoServiceClient
             BirthDate = birthDate,
             FirstName = firstName
         });
-        return (await Authorized(bearer => WebRequestor.PostAsync<AddStudentResults>(http, Url("Students"), body, CancellationToken.None, bearer)))!;
+        return (await WebRequestor.PostAsync<AddStudentResults>(http, Url("Students"), body, CancellationToken.None, await Bearer()))!;
     }
 
     public Task<List<SubscriberChild>> GetStudents() => GetAuthorized<List<SubscriberChild>>("Students");
 
-    public Task RemoveStudent(Guid subscriberChildGuid)
+    public async Task RemoveStudent(Guid subscriberChildGuid)
     {
-        return Authorized(async bearer =>
-        {
-            await WebRequestor.DeleteAsync(http, Url("Students/" + subscriberChildGuid), CancellationToken.None, bearer);
-            return true;
-        });
+        await WebRequestor.DeleteAsync(http, Url("Students/" + subscriberChildGuid), CancellationToken.None, await Bearer());
     }
 
     public Task<StudentInformationResponse> GetStudentInformation(Guid studentGuid, string lang) =>
@@ -268,7 +258,7 @@ public class BPInfoServiceClient
     /// Sends a message to the transportation office; Guid.Empty sends it for each of the account's
     /// students.
     /// </summary>
-    public Task<bool> SaveChipmunkMessage(Guid studentGuid, string studentId, DateTime sentTime, string message)
+    public async Task<bool> SaveChipmunkMessage(Guid studentGuid, string studentId, DateTime sentTime, string message)
     {
         string body = JsonConvert.SerializeObject(new
         {
@@ -277,7 +267,7 @@ public class BPInfoServiceClient
             SentTime = sentTime,
             Message = message
         });
-        return Authorized(bearer => WebRequestor.PostAsync<bool>(http, Url("Messages"), body, CancellationToken.None, bearer));
+        return await WebRequestor.PostAsync<bool>(http, Url("Messages"), body, CancellationToken.None, await Bearer());
     }
 
     #endregion
@@ -299,23 +289,15 @@ public class BPInfoServiceClient
     /// </summary>
     public Task<ChipmunkUserSettings> GetChipmunkUserSettings() => GetAuthorized<ChipmunkUserSettings>("UserSettings");
 
-    public Task UpdateChipmunkUserSettings(ChipmunkUserSettings settings)
+    public async Task UpdateChipmunkUserSettings(ChipmunkUserSettings settings)
     {
         string body = JsonConvert.SerializeObject(settings);
-        return Authorized(async bearer =>
-        {
-            await WebRequestor.PutAsync(http, Url("UserSettings"), CancellationToken.None, body, bearer);
-            return true;
-        });
+        await WebRequestor.PutAsync(http, Url("UserSettings"), CancellationToken.None, body, await Bearer());
     }
 
-    public Task DeleteChipmunkUserSettings(ChipmunkUserSettings settings)
+    public async Task DeleteChipmunkUserSettings(ChipmunkUserSettings settings)
     {
-        return Authorized(async bearer =>
-        {
-            await WebRequestor.DeleteAsync(http, Url("UserSettings"), CancellationToken.None, bearer);
-            return true;
-        });
+        await WebRequestor.DeleteAsync(http, Url("UserSettings"), CancellationToken.None, await Bearer());
     }
 
     #endregion

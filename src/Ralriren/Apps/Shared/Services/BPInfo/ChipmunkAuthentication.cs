@@ -1,7 +1,6 @@
 using System.Web;
 using Ralriren.Apps.Shared.Security;
 using Ralriren.Apps.Shared.Web;
-using IAppInfo = Ralriren.Apps.Shared.IAppInfo;
 
 namespace Ralriren.Apps.Shared.Services.BPInfo;
 
@@ -14,14 +13,12 @@ public class ChipmunkAuthentication
     readonly BPInfoServiceClient service;
     readonly HttpClient http;
     readonly IAppInfo appInfo;
-    readonly string clientUrl;
 
     public ChipmunkAuthentication(BPInfoServiceClient service, HttpClient http, IAppInfo appInfo, string clientUrl)
     {
         this.service = service;
         this.http = http;
         this.appInfo = appInfo;
-        this.clientUrl = clientUrl;
     }
 
     /// <summary>
@@ -91,10 +88,6 @@ public class ChipmunkAuthentication
     /// </summary>
     public async Task DeleteAccount(string lang)
     {
-        await service.Authorized(async bearer =>
-        {
-            await WebRequestor.DeleteAsync(http, service.Url("Account?lang=" + Uri.EscapeDataString(lang ?? "")), CancellationToken.None, bearer);
-            return true;
-        });
+        await WebRequestor.DeleteAsync(http, service.Url("Account?lang=" + BPInfoServiceClient.Query(lang)), CancellationToken.None, await service.Bearer());
     }
 }
