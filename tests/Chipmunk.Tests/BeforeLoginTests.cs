@@ -1,10 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
-using BPInfoServer;
 using Chipmunk.Models;
 using Chipmunk.ViewModels;
 using Chipmunk.Views;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Graphics;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services;
@@ -22,18 +20,16 @@ namespace Chipmunk.Tests;
 public class BeforeLoginTests
 {
     /// <summary>A port that takes connections and never answers.</summary>
-    static TcpListener Silent()
+    internal static TcpListener Silent()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         return listener;
     }
 
-    static string UrlOf(TcpListener listener) => $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+    internal static string UrlOf(TcpListener listener) => $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
 
     static T Model<T>(OnPhone on) => on.Phone.Ui.Invoke(() => (T)on.Phone.ShownPage.BindingContext);
-
-    static Store StoreOf(OnPhone on) => on.Server.Services.GetRequiredService<Store>();
 
     [Fact]
     public async Task OrganisationIsChosenFromTheListOrByCodeThenItsDisclaimerIsAccepted()
@@ -107,7 +103,7 @@ public class BeforeLoginTests
     public async Task LoginPageShowsTheButtonsItsClientEnables()
     {
         await using var on = await OnPhone.Start();
-        var settings = StoreOf(on).Clients.First(c => c.Slug == "northbrook").LoginSettings;
+        var settings = on.Store.FindClient("northbrook")!.LoginSettings;
         settings["EmailLoginEnabled"] = false;
         settings["SSO2Enabled"] = true;
         settings["SSO2ButtonText"] = "Staff sign-in";
@@ -168,10 +164,10 @@ public class BeforeLoginTests
         on.Type("Entry \"Email Address\"", "parent@example.com");
         Assert.Contains("An email has been sent to you", on.Tap("[Send Verification Code]"));
         on.Do("1");
-        string first = StoreOf(on).VerificationCodeFor("northbrook", "parent@example.com")!;
+        string first = on.Store.VerificationCodeFor("northbrook", "parent@example.com")!;
         on.Tap("[Resend Verification Email]");
         on.Do("1");
-        string code = StoreOf(on).VerificationCodeFor("northbrook", "parent@example.com")!;
+        string code = on.Store.VerificationCodeFor("northbrook", "parent@example.com")!;
         Assert.NotEqual(first, code);
 
         on.Type("Verification code", first);
@@ -248,7 +244,7 @@ public class BeforeLoginTests
         Assert.Contains(Translations.FeedbackThanks, on.Tap("[Submit]"));
         on.Do("1");
         Assert.Contains("QuickCodePage", on.Screen);
-        var sent = Assert.Single(StoreOf(on).Feedback);
+        var sent = Assert.Single(on.Store.Feedback);
         Assert.Equal("parent@example.com", (string?)sent["Email"]);
         Assert.True((bool)sent["ContactAllowed"]!);
         Assert.Contains("The list of boards took long to load.", (string?)sent["Data"]);
@@ -259,14 +255,6 @@ public class BeforeLoginTests
 /// <summary>The access-code result, the password-rule checks and the email check that the jobs before login rest on.</summary>
 public class BeforeLoginRules
 {
-    class TestApp : Ralriren.Apps.Shared.IAppInfo
-    {
-        public string ServiceName => "BeforeLoginRules";
-        public Guid ApplicationGuid => Guid.Empty;
-        public string ClientEndpointAPI { get; init; } = "";
-        public string RestPath => "Rest";
-    }
-
     static async Task<AccessCodeVerificationResult> Verify(string code, string api)
     {
         var verifier = new AccessCodeVerifier(code, new TestApp { ClientEndpointAPI = api }, false, new HttpClient());
@@ -291,9 +279,8 @@ public class BeforeLoginRules
     [Fact]
     public async Task VerifyingThatOutlastsTheWaitTimesOutAndAFasterFailureComesThrough()
     {
-        using var silent = new TcpListener(IPAddress.Loopback, 0);
-        silent.Start();
-        var verifier = new AccessCodeVerifier("northbrook", new TestApp { ClientEndpointAPI = $"http://127.0.0.1:{((IPEndPoint)silent.LocalEndpoint).Port}" }, false, new HttpClient());
+        using var silent = BeforeLoginTests.Silent();
+        var verifier = new AccessCodeVerifier("northbrook", new TestApp { ClientEndpointAPI = BeforeLoginTests.UrlOf(silent) }, false, new HttpClient());
         await Assert.ThrowsAsync<TimeoutException>(() => Ralriren.Apps.Shared.Utilities.Utilities.WaitOrTimeout(verifier.TryVerify(), 300));
 
         await Assert.ThrowsAsync<InvalidOperationException>(() => Ralriren.Apps.Shared.Utilities.Utilities.WaitOrTimeout(Task.FromException(new InvalidOperationException()), 300));

@@ -1,10 +1,8 @@
 using System.Collections.Concurrent;
-using BPInfoServer;
 using Chipmunk.ETA;
 using Chipmunk.Models;
 using Chipmunk.Utilities;
 using Chipmunk.Views;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Storage;
 using OneSignalSDK.DotNet;
@@ -24,17 +22,6 @@ namespace Chipmunk.Tests;
 /// </summary>
 public class MainScreenTests
 {
-    /// <summary>Changes the Northbrook client (and its store) on the running server.</summary>
-    static void OnServer(OnPhone on, Action<ServerStore, Client> change)
-    {
-        var store = on.Server.Services.GetRequiredService<ServerStore>();
-        lock (store)
-            change(store, store.FindClient("northbrook")!);
-    }
-
-    static void Unlink(OnPhone on, string firstName) => OnServer(on, (s, c) =>
-        s.Links.RemoveAll(l => c.Students.First(st => st.FirstName == firstName).StudentGuid == l.StudentGuid));
-
     /// <summary>Waits until the screen passes the test; returns it.</summary>
     static string Until(OnPhone on, Func<string, bool> test, double seconds = 20)
     {
@@ -50,10 +37,6 @@ public class MainScreenTests
             Thread.Sleep(200);
         }
     }
-
-    /// <summary>Rows of the list shown, in order.</summary>
-    static List<string> Rows(string screen) =>
-        screen.Split('\n').Where(l => l.Contains(". row: ")).Select(l => l[(l.IndexOf("row: ") + 5)..]).ToList();
 
     // ---- jobs, through the phone and the server stand-ins ----
 
@@ -73,11 +56,10 @@ public class MainScreenTests
         Assert.True(XamSettings.SignedIn.Value);
         Assert.Equal("parent@example.com", (await CredentialStore.RetreiveAsync(Constants.Get.ServiceName))!.Username);
         Assert.Equal(30, XamSettings.ChipmunkSettings.Value.RefreshRate);
-        Guid subscriber = Guid.Empty;
-        OnServer(on, (s, c) => subscriber = ServerStore.FindAccount(c, "parent@example.com")!.SubscriberGuid);
+        var subscriber = on.OnServer((s, c) => ServerStore.FindAccount(c, "parent@example.com")!.SubscriberGuid);
         Assert.Equal(subscriber.ToString(), Preferences.Default.Get<string>("onesignal_external_id", null));
         Assert.Equal("NBDSB", OneSignal.User.GetTags()["districtid"]);
-        OnServer(on, (s, c) => Assert.True(s.UserSettings.ContainsKey(subscriber)));
+        on.OnServer((s, c) => Assert.True(s.UserSettings.ContainsKey(subscriber)));
     }
 
     [Fact]
@@ -101,7 +83,7 @@ public class MainScreenTests
         on.Boot();
         Assert.Contains("tabs: 1 Map  [2 ETA]", on.Phone.WaitFor("ETAPage"));
 
-        OnServer(on, (s, c) => ServerStore.FindAccount(c, "parent@example.com")!.Password = "Changed#2025");
+        on.OnServer((s, c) => ServerStore.FindAccount(c, "parent@example.com")!.Password = "Changed#2025");
         on.Boot();
         Assert.Contains(Translations.SorryErrorLogin, on.Phone.WaitFor("LoginPage"));
         Assert.Contains("QuickCodePage", on.Do("back"));
@@ -119,7 +101,7 @@ public class MainScreenTests
         on.Boot();
         Assert.Contains("tabs: 1 Map  2 ETA  3 My Students  [4 Alerts]", on.Phone.WaitFor("AlertsPage"));
 
-        OnServer(on, (s, c) => c.ChipmunkSettings["HideETAs"] = true);
+        on.OnServer((s, c) => c.ChipmunkSettings["HideETAs"] = true);
         on.Boot();
         Assert.Contains("tabs: 1 Map  2 My Students  [3 Alerts]", on.Phone.WaitFor("AlertsPage"));
     }
@@ -128,18 +110,18 @@ public class MainScreenTests
     public async Task EtaTabListsSortedETAsThatExpandAndKeepsThemFresh()
     {
         await using var on = await OnPhone.Start();
-        OnServer(on, (s, c) => c.ChipmunkSettings["RefreshRate"] = 3);
+        on.OnServer((s, c) => c.ChipmunkSettings["RefreshRate"] = 3);
         var screen = on.LogIn();
-        Assert.Equal(App.GetSortedETAs().Select(e => e.StudentName + " | " + e.ETAMessageText), Rows(screen));
+        Assert.Equal(App.GetSortedETAs().Select(e => e.StudentName + " | " + e.ETAMessageText), OnPhone.Rows(screen));
         Assert.Matches(@"\n\d+\. \d\n", screen);   // the countdown to the next refresh
 
         screen = on.Tap("row: Emma Carter");
         Assert.Contains("Central High School | ", screen);
         Assert.Contains("Route: Route 246 - Vehicle: Bus 34", screen);
 
-        Unlink(on, "Liam");
-        Until(on, s => Rows(s).Count == 1 && Rows(s)[0].StartsWith("Emma Carter"));
-        Unlink(on, "Emma");
+        on.Unlink("Liam");
+        Until(on, s => OnPhone.Rows(s).Count == 1 && OnPhone.Rows(s)[0].StartsWith("Emma Carter"));
+        on.Unlink("Emma");
         Until(on, s => s.Contains(Translations.NoETAsAvailable));
     }
 
@@ -150,7 +132,7 @@ public class MainScreenTests
         // Liam's shuttle left two minutes ago: the bus is on its way to his stop (minute 4).
         OnPhone.WaitOutMidnight();
         var now = DateTime.Now;
-        OnServer(on, (s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(((now.TimeOfDay.TotalMinutes - 2) % 20 + 20) % 20));
+        on.OnServer((s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(((now.TimeOfDay.TotalMinutes - 2) % 20 + 20) % 20));
         on.LogIn();
         var screen = on.Do("tab 1");
         Assert.Contains("picker \"Select Student\"", screen);
@@ -172,10 +154,10 @@ public class MainScreenTests
     public async Task MyStudentsListsTheAccountsStudentsAndWarnsWhenAddingIsOff()
     {
         await using var on = await OnPhone.Start();
-        OnServer(on, (s, c) => c.ChipmunkSettings["AllowAddStudent"] = false);
+        on.OnServer((s, c) => c.ChipmunkSettings["AllowAddStudent"] = false);
         on.LogIn();
         var screen = on.Do("tab 3");
-        Assert.Equal(new[] { "Emma Carter | Grade 10", "Liam Carter | Grade 5" }, Rows(screen));
+        Assert.Equal(new[] { "Emma Carter | Grade 10", "Liam Carter | Grade 5" }, OnPhone.Rows(screen));
         Assert.Contains(Translations.AddStudentDisabledWarning, screen);
         Assert.DoesNotContain("addcircle", screen);
     }
@@ -192,7 +174,7 @@ public class MainScreenTests
         Assert.Contains("ALERT: Central High School early dismissal\nBuses leave the school at 2:00 PM on Friday.", on.Tap("row: Central High School"));
         on.Do("1");
 
-        OnServer(on, (s, c) => c.Alerts.Clear());
+        on.OnServer((s, c) => c.Alerts.Clear());
         Thread.Sleep(3100);   // the ETAs are fetched at most once in 3 seconds
         Assert.Contains(Translations.NoAlertsAvailable, on.Tap("[image refreshcircle.png]"));
     }
@@ -202,7 +184,7 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         on.LogIn();
-        Assert.Equal(new[] { "Settings", "Help", "Message Transportation", "Send Feedback", "Logout" }, Rows(on.Do("menu")));
+        Assert.Equal(new[] { "Settings", "Help", "Message Transportation", "Send Feedback", "Logout" }, OnPhone.Rows(on.Do("menu")));
         foreach (var (row, page) in new[] { ("Settings", "SettingsPage"), ("Message Transportation", "MessageTransportationPage"), ("Help", "HelpPage"), ("Send Feedback", "FeedbackPage") })
         {
             Assert.Contains("==================== " + page, on.Tap("row: " + row));
@@ -218,7 +200,7 @@ public class MainScreenTests
     {
         await using var on = await OnPhone.Start();
         on.LogIn();
-        Unlink(on, "Liam");
+        on.Unlink("Liam");
         Thread.Sleep(3100);
         Assert.DoesNotContain("Liam", on.Do("notify Bus 12|Your bus is near"));
 
@@ -237,13 +219,8 @@ public class MainScreenTests
         await using var on = await OnPhone.Start();
         on.ToQuickCode();
         await on.Server.StopAsync();
-        on.Type("Entry", "demo");
-        on.Tap("[Verify]");
-        on.Tap("[Next]");
-        on.Type("Email Address", "me@example.com");
-        on.Type("Password", "x");
-        var screen = on.Tap("[Login]");
-        Assert.Equal(new[] { "Albert Smith", "Rebecca Smith", "Nick Smith" }, Rows(screen).Select(r => r.Split(" | ")[0]));
+        var screen = on.LogInToDemo();
+        Assert.Equal(new[] { "Albert Smith", "Rebecca Smith", "Nick Smith" }, OnPhone.Rows(screen).Select(r => r.Split(" | ")[0]));
         Assert.Contains("Bus Position", on.Do("tab 1"));
         Assert.Contains("Rebecca Smith | Grade 10", on.Do("tab 3"));
         Assert.Contains("Severe Weather Warning", on.Do("tab 4"));
@@ -258,12 +235,7 @@ public class MainScreenTests
         typeof(ETARetriever).GetField("_demoTracker", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, null);
         await using var on = await OnPhone.Start();
         on.ToQuickCode();
-        on.Type("Entry", "radiusdemous");
-        on.Tap("[Verify]");
-        on.Tap("[Next]");
-        on.Type("Email Address", "me@example.com");
-        on.Type("Password", "x");
-        on.Tap("[Login]");
+        on.LogInToDemo("radiusdemous");
         string Map(string screen) => screen.Split('\n').First(l => l.Contains("map: "));
         var before = Map(on.Do("tab 1"));
         Assert.Contains("Bus Position", before);
@@ -332,14 +304,7 @@ public class MainScreenTests
     {
         await using (var on = await OnPhone.Start())
         {
-            // Lakeview asks for no disclaimer.
-            on.ToQuickCode();
-            on.Phone.WaitFor("1:Lakeview County");
-            on.Pick("picker", "Lakeview County");
-            on.Tap("[Next]");
-            on.Type("Email Address", "parent@example.com");
-            on.Type("Password", "Lakeview#2024");
-            Assert.Contains("Olivia Jones", on.Tap("[Login]"));
+            Assert.Contains("Olivia Jones", on.LogIn("Lakeview County", password: "Lakeview#2024"));
             Assert.False(XamSettings.UsesNewETAs.Value);
             Assert.All(App.studentETAs, e => Assert.IsType<AppStudentETA>(e));
         }
@@ -366,13 +331,13 @@ public class MainScreenTests
         Assert.True(await Ui(() => Util.TestEndpoint()));
         Assert.True(await Ui(() => Util.TestMinimumVersion()));
 
-        OnServer(on, (s, c) => c.MinimumAppVersion["Major"] = 99);
+        on.OnServer((s, c) => c.MinimumAppVersion["Major"] = 99);
         var version = Ui(() => Util.TestMinimumVersion());
         Assert.Contains(Translations.UpdateRequired, on.Phone.WaitFor(Translations.UpdateRequired));
         on.Do("1");
         Assert.False(await version);
 
-        OnServer(on, (s, c) => ServerStore.FindAccount(c, "parent@example.com")!.Password = "Changed#2025");
+        on.OnServer((s, c) => ServerStore.FindAccount(c, "parent@example.com")!.Password = "Changed#2025");
         Assert.True(await Ui(Util.HasSavedLogin));
         Assert.False(await Ui(Util.TestSavedLogin));
 

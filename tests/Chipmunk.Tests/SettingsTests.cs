@@ -2,7 +2,6 @@ using System.Text.Json.Nodes;
 using BPInfoServer;
 using Chipmunk.Models;
 using Chipmunk.Utilities;
-using Microsoft.Extensions.DependencyInjection;
 using OneSignalSDK.DotNet;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
@@ -16,22 +15,8 @@ namespace Chipmunk.Tests;
 /// </summary>
 public class SettingsTests
 {
-    static Store StoreOf(OnPhone on) => on.Server.Services.GetRequiredService<Store>();
-
-    static Account Parent(OnPhone on, string client = "northbrook") =>
-        StoreOf(on).Clients.First(c => c.Slug == client).Accounts.First(a => a.Email == "parent@example.com");
-
-    static void LogInToDemo(OnPhone on)
-    {
-        on.ToQuickCode();
-        on.Type("Entry", "demo");
-        on.Tap("[Verify]");
-        on.Phone.WaitFor("[Next]");
-        on.Tap("[Next]");
-        on.Type("Email Address", "demo@example.com");
-        on.Type("Password", "anything");
-        on.Tap("[Login]");
-    }
+    /// <summary>The Northbrook parent's account on the server.</summary>
+    static Account Parent(OnPhone on) => on.OnServer((s, c) => Store.FindAccount(c, "parent@example.com")!);
 
     static void OpenMenu(OnPhone on, string item)
     {
@@ -39,11 +24,8 @@ public class SettingsTests
         on.Tap("row: " + item);
     }
 
-    /// <summary>The line of element n on the screen.</summary>
-    static string Line(OnPhone on, int n) => on.Phone.Screen().Split('\n').First(l => l.StartsWith(n + ". "));
-
     /// <summary>The switch that follows its label.</summary>
-    static string SwitchAfter(OnPhone on, string label) => Line(on, on.Phone.Find(label) + 1);
+    static string SwitchAfter(OnPhone on, string label) => on.Line(on.Phone.Find(label) + 1);
 
     static void Toggle(OnPhone on, string label) => on.Do($"toggle {on.Phone.Find(label) + 1}");
 
@@ -69,7 +51,7 @@ public class SettingsTests
         on.Do("Don't allow");
         Assert.Contains("switch: off", SwitchAfter(on, "Alert notifications"));
 
-        var saved = JsonNode.Parse(StoreOf(on).UserSettings[Parent(on).SubscriberGuid])!;
+        var saved = JsonNode.Parse(on.Store.UserSettings[Parent(on).SubscriberGuid])!;
         Assert.False(saved["AlertNotifications"]!.GetValue<bool>());
         Assert.False(saved["RadiusNotifications"]!.GetValue<bool>());
         Assert.False(saved["RadiusUnitMetric"]!.GetValue<bool>());
@@ -94,7 +76,8 @@ public class SettingsTests
     public async Task VersionTapInDemoModeOpensTheRatingPopupAndSendsNothing()
     {
         await using var on = await OnPhone.Start();
-        LogInToDemo(on);
+        on.ToQuickCode();
+        on.LogInToDemo();
         OpenMenu(on, "Settings");
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
         on.Tap("Version:");
@@ -104,7 +87,7 @@ public class SettingsTests
         on.Tap("[Submit]");
         on.Do("Launched");
         Assert.Contains("SettingsPage", on.Screen);
-        Assert.Empty(StoreOf(on).Ratings);
+        Assert.Empty(on.Store.Ratings);
     }
 
     [Fact]
@@ -113,7 +96,7 @@ public class SettingsTests
         await using var on = await OnPhone.Start();
         on.LogIn();
         Guid subscriber = Parent(on).SubscriberGuid;
-        Assert.True(StoreOf(on).UserSettings.ContainsKey(subscriber));
+        Assert.True(on.Store.UserSettings.ContainsKey(subscriber));
         OpenMenu(on, "Settings");
 
         on.Tap("Delete account");
@@ -125,8 +108,8 @@ public class SettingsTests
         Assert.Contains(Translations.AccountDeleted, on.Screen);
         on.Do("OK");
         Assert.Contains("QuickCodePage", on.Screen);
-        Assert.DoesNotContain(StoreOf(on).Clients.First(c => c.Slug == "northbrook").Accounts, a => a.Email == "parent@example.com");
-        Assert.False(StoreOf(on).UserSettings.ContainsKey(subscriber));
+        Assert.DoesNotContain(on.Store.FindClient("northbrook")!.Accounts, a => a.Email == "parent@example.com");
+        Assert.False(on.Store.UserSettings.ContainsKey(subscriber));
 
         on.Boot();
         on.Phone.WaitFor("QuickCodePage");
@@ -144,7 +127,7 @@ public class SettingsTests
         await using var on = await OnPhone.Start();
         on.LogIn();
         OpenMenu(on, "Message Transportation");
-        var messages = StoreOf(on).Messages;
+        var messages = on.Store.Messages;
 
         on.Type("Type message here", "Emma is sick today");
         on.Tap("sent.png");
@@ -174,15 +157,16 @@ public class SettingsTests
     public async Task DemoMessagesStayOnThePhone()
     {
         await using var on = await OnPhone.Start();
-        LogInToDemo(on);
+        on.ToQuickCode();
+        on.LogInToDemo();
         OpenMenu(on, "Message Transportation");
         Assert.Contains("row: I will be driving my children to school today", on.Screen);
 
         on.Pick("picker", "Albert Smith");
         on.Type("Type message here", "Albert has a dentist appointment");
         on.Tap("sent.png");
-        Assert.StartsWith("row: Albert has a dentist appointment", Line(on, on.Phone.Find("row: ")).Split(". ", 2)[1]);
-        Assert.Empty(StoreOf(on).Messages);
+        Assert.StartsWith("row: Albert has a dentist appointment", on.Line(on.Phone.Find("row: ")).Split(". ", 2)[1]);
+        Assert.Empty(on.Store.Messages);
     }
 
     [Fact]
@@ -190,7 +174,7 @@ public class SettingsTests
     {
         await using var on = await OnPhone.Start();
         // Emma's runs start at midnight every day, so her stop has been serviced whatever the time (after 0:08).
-        var northbrook = StoreOf(on).Clients.First(c => c.Slug == "northbrook");
+        var northbrook = on.Store.FindClient("northbrook")!;
         var emma = northbrook.Students.First(s => s.FirstName == "Emma");
         foreach (var run in northbrook.Runs.Where(r => emma.Stops.Any(st => st.RunId == r.RunId)))
             (run.Days, run.Start) = ("UMTWRFS", TimeSpan.Zero);
@@ -201,7 +185,7 @@ public class SettingsTests
 
         Stars(on, 2);
         on.Tap("[Submit]");
-        Assert.Equal(2, StoreOf(on).Ratings.Single()["Rating"]!.GetValue<int>());
+        Assert.Equal(2, on.Store.Ratings.Single()["Rating"]!.GetValue<int>());
         Assert.Contains(Translations.ChipmunkAppRatingHelpUs, on.Screen);
         on.Tap("[Send Feedback]");
         Assert.Contains("FeedbackPage", on.Phone.WaitFor("picker \"\": Rating"));
@@ -216,7 +200,7 @@ public class SettingsTests
         on.Do("Error");
         on.Tap("[" + Translations.RateUs + "]");
         Assert.DoesNotContain("AppRatingPopUp", on.Screen);
-        Assert.Equal(5, StoreOf(on).Ratings.Last()["Rating"]!.GetValue<int>());
+        Assert.Equal(5, on.Store.Ratings.Last()["Rating"]!.GetValue<int>());
 
         on.Phone.Ui.Invoke(() => XamSettings.AppRatingCountdown.Set(1));
         on.Boot();
@@ -257,14 +241,14 @@ public class SettingsTests
         on.Do("Close");
         Assert.DoesNotContain("FeedbackPage", on.Screen);
 
-        var sent = StoreOf(on).Feedback.Single();
+        var sent = on.Store.Feedback.Single();
         Assert.Equal((int)Category.ETAs, sent["Category"]!.GetValue<int>());
         Assert.True(sent["ContactAllowed"]!.GetValue<bool>());
         var data = JsonNode.Parse(sent["Data"]!.GetValue<string>())!;
         Assert.Equal("PM", data["Form Information"]!["Time"]!.GetValue<string>());
         Assert.Equal("ETAPage", data["Form Information"]!["From Page"]!.GetValue<string>());
-        var emma = StoreOf(on).Links.First(l => l.SubscriberGuid == Parent(on).SubscriberGuid
-            && StoreOf(on).Clients[0].Students.First(s => s.StudentGuid == l.StudentGuid).FirstName == "Emma");
+        var emma = on.Store.Links.First(l => l.SubscriberGuid == Parent(on).SubscriberGuid
+            && on.Store.FindClient("northbrook")!.Students.First(s => s.StudentGuid == l.StudentGuid).FirstName == "Emma");
         Assert.Equal(emma.SubscriberChildGuid.ToString(), data["Form Information"]!["Student"]!.GetValue<string>());
         Assert.NotNull(data["Device Information"]!["Model"]);
         Assert.Equal(Parent(on).SubscriberGuid.ToString(), data["ChipmunkUserSettings"]!["SubscriberGuid"]!.GetValue<string>());

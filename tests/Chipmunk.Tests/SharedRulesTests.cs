@@ -218,13 +218,6 @@ public class ETAMessageRules
     }
 }
 
-[CollectionDefinition("Translator language", DisableParallelization = true)]
-public class TranslatorLanguageCollection
-{
-}
-
-// The chosen language is global, so these tests run alone.
-[Collection("Translator language")]
 public class LanguageRules
 {
     [Fact]

@@ -2,7 +2,6 @@ using System.Globalization;
 using System.Text.Json.Nodes;
 using BPInfoServer;
 using Chipmunk.ViewModels;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Maps;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Services.BPInfo.Models;
@@ -18,24 +17,11 @@ namespace Chipmunk.Tests;
 /// </summary>
 public class StudentTests
 {
-    /// <summary>Reads or changes the Northbrook client (and its store) on the running server.</summary>
-    static T OnServer<T>(OnPhone on, Func<ServerStore, Client, T> f)
-    {
-        var store = on.Server.Services.GetRequiredService<ServerStore>();
-        lock (store)
-            return f(store, store.FindClient("northbrook")!);
-    }
-
-    static void OnServer(OnPhone on, Action<ServerStore, Client> f) => OnServer(on, (s, c) => { f(s, c); return 0; });
-
-    static Guid StudentGuid(OnPhone on, string firstName) => OnServer(on, (s, c) => c.Students.First(st => st.FirstName == firstName).StudentGuid);
+    static Guid StudentGuid(OnPhone on, string firstName) => on.OnServer((s, c) => c.Students.First(st => st.FirstName == firstName).StudentGuid);
 
     /// <summary>The radii the app saved for the account, by student and stop.</summary>
-    static JsonNode Radii(OnPhone on) => OnServer(on, (s, c) =>
+    static JsonNode Radii(OnPhone on) => on.OnServer((s, c) =>
         JsonNode.Parse(s.UserSettings[ServerStore.FindAccount(c, "parent@example.com")!.SubscriberGuid])!["RadiusDistance"]!);
-
-    static List<string> Rows(string screen) =>
-        screen.Split('\n').Where(l => l.Contains(". row: ")).Select(l => l[(l.IndexOf("row: ") + 5)..]).ToList();
 
     /// <summary>The numbered lines below the page's bar, without their numbers.</summary>
     static List<string> Lines(string screen) =>
@@ -49,7 +35,7 @@ public class StudentTests
     {
         await using var on = await OnPhone.Start();
         // The afternoon stop listed first: the server's scans then come out of time order.
-        OnServer(on, (s, c) => c.Students.First(st => st.FirstName == "Emma").Stops.Reverse());
+        on.OnServer((s, c) => c.Students.First(st => st.FirstName == "Emma").Stops.Reverse());
         on.LogIn();
         on.Do("tab 3");
         var screen = on.Tap("row: Emma Carter");
@@ -71,14 +57,14 @@ public class StudentTests
 
         // A student another phone removed meanwhile: the page says what the server answered.
         on.Do("back");
-        OnServer(on, (s, c) => s.Links.RemoveAll(l => l.StudentGuid == c.Students.First(st => st.FirstName == "Liam").StudentGuid));
+        on.Unlink("Liam");
         screen = on.Tap("row: Liam Carter");
         Assert.Contains("ALERT: " + Translations.Error + "\n", screen);
         Assert.Contains("No student with guid", screen);
         on.Do("1");
 
         // Without scans and seats the page has two tabs and no seat.
-        OnServer(on, (s, c) => { c.ChipmunkSettings["ShowStudentScans"] = false; c.ChipmunkSettings["ShowStudentSeat"] = false; });
+        on.OnServer((s, c) => { c.ChipmunkSettings["ShowStudentScans"] = false; c.ChipmunkSettings["ShowStudentSeat"] = false; });
         on.Boot();
         on.Phone.WaitFor("ETAPage");
         on.Do("tab 3");
@@ -93,12 +79,7 @@ public class StudentTests
     {
         await using var on = await OnPhone.Start();
         on.ToQuickCode();
-        on.Type("Entry", "demo");
-        on.Tap("[Verify]");
-        on.Tap("[Next]");
-        on.Type("Email Address", "me@example.com");
-        on.Type("Password", "x");
-        on.Tap("[Login]");
+        on.LogInToDemo();
         on.Do("tab 3");
         Assert.Contains("Southwood Middle School", on.Tap("row: Nick Smith"));
         var stops = Lines(on.Do("tab 2"));
@@ -120,7 +101,7 @@ public class StudentTests
         on.Type("Entry \"Student Number\"", "100890");
         on.Type("date:", "2012-06-15");
         screen = on.Type("Entry \"School\"", "west");
-        Assert.Equal(new[] { "West Heights Elementary" }, Rows(screen));
+        Assert.Equal(new[] { "West Heights Elementary" }, OnPhone.Rows(screen));
         on.Tap("row: West Heights Elementary");
         screen = on.Type("Home Street Number", "84");
         Assert.Contains("[Add Student]\n", screen);
@@ -131,8 +112,8 @@ public class StudentTests
         Thread.Sleep(3100);   // the ETAs are fetched at most once in 3 seconds
         screen = on.Tap("[Add Student]");
         Assert.Contains("ManageStudentsPage", screen);
-        Assert.Equal(new[] { "Emma Carter | Grade 10", "Noah Patel | Grade 8", "Liam Carter | Grade 5" }, Rows(screen));
-        Assert.Contains(Rows(on.Do("tab 2")), r => r.StartsWith("Noah Patel | "));
+        Assert.Equal(new[] { "Emma Carter | Grade 10", "Noah Patel | Grade 8", "Liam Carter | Grade 5" }, OnPhone.Rows(screen));
+        Assert.Contains(OnPhone.Rows(on.Do("tab 2")), r => r.StartsWith("Noah Patel | "));
     }
 
     [Fact]
@@ -142,21 +123,21 @@ public class StudentTests
         on.LogIn();
         var emma = StudentGuid(on, "Emma");
         var screen = on.Do("tab 3");
-        Assert.Equal(new[] { "Emma Carter | Grade 10", "Liam Carter | Grade 5" }, Rows(screen));
+        Assert.Equal(new[] { "Emma Carter | Grade 10", "Liam Carter | Grade 5" }, OnPhone.Rows(screen));
         Thread.Sleep(3100);   // the ETAs are fetched at most once in 3 seconds
 
         Assert.Contains(Translations.RemoveStudentConfirm, on.Tap("[Remove]"));
-        Assert.Equal(2, Rows(on.Do(Translations.Cancel)).Count);
+        Assert.Equal(2, OnPhone.Rows(on.Do(Translations.Cancel)).Count);
         on.Tap("[Remove]");
         screen = on.Do(Translations.Ok);
-        Assert.Equal(new[] { "Liam Carter | Grade 5" }, Rows(screen));
+        Assert.Equal(new[] { "Liam Carter | Grade 5" }, OnPhone.Rows(screen));
         Assert.NotNull(Radii(on)[StudentGuid(on, "Liam").ToString()]);
         Assert.Null(Radii(on)[emma.ToString()]);
-        Assert.Equal(new[] { "Liam Carter" }, Rows(on.Do("tab 2")).Select(r => r.Split(" | ")[0]));
+        Assert.Equal(new[] { "Liam Carter" }, OnPhone.Rows(on.Do("tab 2")).Select(r => r.Split(" | ")[0]));
 
         // Removed on the server meanwhile (the list shown is older): removing it here fails, and says so.
         on.Do("tab 3");
-        OnServer(on, (s, c) => s.Links.Clear());
+        on.OnServer((s, c) => s.Links.Clear());
         on.Tap("[Remove]");
         Assert.Contains("ALERT: " + Translations.RemoveStudent + "\n" + Translations.RemoveStudentFailed + "\n", on.Do(Translations.Ok));
     }
@@ -166,7 +147,7 @@ public class StudentTests
     {
         await using var on = await OnPhone.Start();
         // Liam's shuttle leaves now: the bus is about 670 m from his stop.
-        void LeaveNow() => OnServer(on, (s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(DateTime.Now.TimeOfDay.TotalMinutes % 20));
+        void LeaveNow() => on.OnServer((s, c) => c.Runs.First(r => r.Vehicle == "Bus 12").Start = TimeSpan.FromMinutes(DateTime.Now.TimeOfDay.TotalMinutes % 20));
         OnPhone.WaitOutMidnight();
         LeaveNow();
         on.LogIn();
@@ -193,7 +174,7 @@ public class StudentTests
         LeaveNow();
         Thread.Sleep(3100);   // the ETAs are fetched at most once in 3 seconds
         on.Do("tab 2");
-        Assert.Contains("Liam Carter | " + Translations.BusIsTooFarAwayForETA, Rows(on.Tap("[image refreshcircle.png]")));
+        Assert.Contains("Liam Carter | " + Translations.BusIsTooFarAwayForETA, OnPhone.Rows(on.Tap("[image refreshcircle.png]")));
     }
 
     // ---- rules ----
@@ -202,13 +183,13 @@ public class StudentTests
     public async Task AddStudentFormShowsTheFieldsOfTheClientsAuthenticationTypeAndWantsThemAll()
     {
         await using var on = await OnPhone.Start();
-        OnServer(on, (s, c) => c.AddStudent["StudentIDString"] = "");
+        on.OnServer((s, c) => c.AddStudent["StudentIDString"] = "");
         on.LogIn();
         on.Do("tab 3");
         var fields = new[] { ("Student ID", "id"), ("Alternate ID", "alt"), ("First Name", "first"), ("Last Name", "last"), ("date:", "birth"), ("School", "school"), ("picker \"Grade\"", "grade"), ("Home Street Number", "street") };
         string Shown(int type)
         {
-            OnServer(on, (s, c) => c.AddStudent["StudentAuthenticationType"] = type);
+            on.OnServer((s, c) => c.AddStudent["StudentAuthenticationType"] = type);
             var lines = Lines(on.Tap("[image addcircle.png]"));
             var shown = string.Join(" ", fields.Where(f => lines.Any(l => l.Contains(f.Item1))).Select(f => f.Item2));
             Assert.Contains("ManageStudentsPage", on.Tap("[Cancel]"));
@@ -250,14 +231,13 @@ public class StudentTests
     public async Task TrackerSettingsFollowTheAccountsStopsAndGiveANewStopTheRadiusInUse()
     {
         await using var on = await OnPhone.Start();
-        OnServer(on, (s, c) => c.ChipmunkSettings["DefaultRadius"] = 1700);
+        on.OnServer((s, c) => c.ChipmunkSettings["DefaultRadius"] = 1700);
         on.LogIn();
         Guid emma = StudentGuid(on, "Emma"), liam = StudentGuid(on, "Liam"), noah = StudentGuid(on, "Noah");
         Dictionary<Guid, Dictionary<Guid, int>> Radii() => App.trackerSettings!.data!.RadiusDistance;
         Task Ui(Func<Task> f) => on.Phone.Ui.Invoke(f);
         async Task Match(Guid? removing = null) => await Ui(() => App.trackerSettings!.EnsureStudentsAndStopsMatch(null, removing));
-        void Link(Guid student) => OnServer(on, (s, c) => s.Links.Add(new Link { SubscriberGuid = ServerStore.FindAccount(c, "parent@example.com")!.SubscriberGuid, StudentGuid = student }));
-        void Unlink(Guid student) => OnServer(on, (s, c) => s.Links.RemoveAll(l => l.StudentGuid == student));
+        void Link(Guid student) => on.OnServer((s, c) => s.Links.Add(new Link { SubscriberGuid = ServerStore.FindAccount(c, "parent@example.com")!.SubscriberGuid, StudentGuid = student }));
 
         // First made with the unit's own default for each of the account's stops.
         Assert.Equal(new[] { emma, liam }, Radii().Keys.OrderBy(g => g == liam));
@@ -273,7 +253,7 @@ public class StudentTests
         Assert.Equal(800, Radii()[noah].Values.Single());
 
         // Several radii in use: a new stop gets the client's default; a student gone loses his radii.
-        Unlink(noah);
+        on.Unlink("Noah");
         Radii()[emma][Radii()[emma].Keys.First()] = 1200;
         await Ui(() => App.trackerSettings!.Write());
         await Match();
