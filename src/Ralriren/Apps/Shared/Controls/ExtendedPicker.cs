@@ -14,7 +14,7 @@ namespace Ralriren.Apps.Shared.Controls
         private bool mPreventNestedChanges = false;
 
         /// <summary>Bindable property for <see cref="ItemsSource" />.</summary>
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(IEnumerable), typeof(ExtendedPicker), null, BindingMode.OneWay, null, OnItemsSourcePropertyChanged);
+        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create("ItemsSource", typeof(IList), typeof(ExtendedPicker), null, BindingMode.OneWay, null, OnItemsSourcePropertyChanged);
         /// <summary>Gets or sets the items source</summary>
         public IList ItemsSource { get => (IList)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
         /// <summary>Bindable property for <see cref="SelectedItem" />.</summary>
@@ -95,8 +95,9 @@ namespace Ralriren.Apps.Shared.Controls
             mPreventNestedChanges = false;
         }
 
-        /// <summary>Raised when the object of <see cref="ItemsSource" /> have been changed</summary>
-        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => UpdateItems(e.OldItems, e.NewItems);
+        /// <summary>Raised when the object of <see cref="ItemsSource" /> have been changed; the items are
+        /// rebuilt from the source, so a reset, an insert, a move or a removal keeps its order</summary>
+        private void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => UpdateItems(Items.ToList(), ItemsSource);
         /// <summary>Raised when the <see cref="ItemsSource" /> property have been changed</summary>
         private void OnItemsSourcePropertyChanged(object? oldValue, object? newValue)
         {

@@ -20,7 +20,7 @@ public class DeviceExtensions
 
 
     /// <summary>
-    /// Enable phone clent dialing from xaml or code (tel://)
+    /// Enable phone clent dialing from xaml or code (tel:)
     /// </summary>
     public static void OpenPhoneClient(string? phoneNumber)
     {
@@ -30,13 +30,13 @@ public class DeviceExtensions
         }
 
         // The Uri constructor throws on malformed input; this method does not catch that.
-        var url = new Uri("tel://" + phoneNumber);
+        var url = new Uri("tel:" + phoneNumber);
         // Not awaited, so failures to launch go unobserved by the caller.
         Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(url);
     }
 
     /// <summary>
-    /// Enable email client from xaml or code (mailto://)
+    /// Enable email client from xaml or code (mailto:)
     /// </summary>
     public static void OpenEmailClient(string? email)
     {
@@ -44,7 +44,7 @@ public class DeviceExtensions
         {
             return;
         }
-        var url = new Uri("mailto://" + email);
+        var url = new Uri("mailto:" + email);
         Microsoft.Maui.ApplicationModel.Launcher.OpenAsync(url);
     }
 

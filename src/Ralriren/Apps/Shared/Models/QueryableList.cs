@@ -30,9 +30,9 @@ namespace Ralriren.Apps.Shared.Models
         //a function to avoid repeated code when filtering. extracts the designated property and converts it to a string for filtering
         private string GetQueryableValue(T item)
         {
-            // Throws when the property name is wrong, when the property's value is null, or when
-            // an item is null, so every item must have a non-null value for the named property.
-            return item.GetType().GetProperty(QueryableProperty).GetValue(item, null).ToString();
+            // Throws when the property name is wrong or when an item is null. A null value reads as
+            // empty text, so it matches no query.
+            return item.GetType().GetProperty(QueryableProperty).GetValue(item, null)?.ToString() ?? "";
         }
 
         /// <summary>

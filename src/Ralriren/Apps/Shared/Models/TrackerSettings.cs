@@ -78,7 +78,7 @@ public class TrackerSettings
 
     public async Task Login(Guid? OneSignalSubscriptionID, bool DontFetch = false)
     {
-        // Every failure, including a failed write, is swallowed here.
+        // Every failure, including a failed write, is logged and not thrown.
         try
         {
             if (OneSignalSubscriptionID == null)
@@ -109,12 +109,13 @@ public class TrackerSettings
             if (!didGet && !DontFetch)
                 data = await Get(service);
 
+            data.OneSignalSubscriptions ??= new Dictionary<Guid, bool>();
             data.OneSignalSubscriptions[OneSignalSubscriptionID.Value] = true;
             await Write();
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            Logger.Error("TrackerSettings.Login", ex);
         }
     }
 
@@ -148,12 +149,13 @@ public class TrackerSettings
             if (!didGet && !DontFetch)
                 data = await Get(service);
 
+            data.OneSignalSubscriptions ??= new Dictionary<Guid, bool>();
             data.OneSignalSubscriptions[ThisSubscription.Value] = false;
             await Write();
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-
+            Logger.Error("TrackerSettings.Logout", ex);
         }
     }
 
@@ -226,17 +228,17 @@ public class TrackerSettings
         catch (Exception ex)
         {
             Ralriren.Apps.Shared.Logging.Logger.Error("CreateTrackerSettings", ex);
-            // On failure this returns whatever is loaded instead. That load can call back here
-            // through EnsureStudentsAndStopsMatch.
-            return await GetTrackerSettings(service, OneSignalSubscriptionID);
+            // On failure this returns whatever is loaded instead. That load does not create the
+            // settings again, so a failing create can't call itself back without end.
+            return await GetTrackerSettings(service, OneSignalSubscriptionID, true);
         }
     }
 
-    public static async Task<TrackerSettings> GetTrackerSettings(BPInfoServiceClient service, Guid? OneSignalSubscriptionID)
+    public static async Task<TrackerSettings> GetTrackerSettings(BPInfoServiceClient service, Guid? OneSignalSubscriptionID, bool bRecurse = false)
     {
         // data stays null if offline or in demo mode, so HasData is false.
         TrackerSettings toRet = new TrackerSettings(service);
-        await toRet.EnsureStudentsAndStopsMatch(OneSignalSubscriptionID);
+        await toRet.EnsureStudentsAndStopsMatch(OneSignalSubscriptionID, bRecurse: bRecurse);
         return toRet;
     }
 
@@ -307,7 +309,7 @@ public class TrackerSettings
                 data = newData.data;
 
                 //skip this time, re-enter
-                await EnsureStudentsAndStopsMatch(OneSignalSubscriptionID, StudentGuidToRemove, true);
+                await EnsureStudentsAndStopsMatch(OneSignalSubscriptionID, StudentGuidToRemove, true, true);
             }
             else
                 Logger.Error("EnsureStudentsMatch", ex);
@@ -373,8 +375,8 @@ public class TrackerSettings
         List<Guid> toRemoveI = new List<Guid>();
         foreach (Guid bsrvGuid in ret.Keys)
         {
-            // A stop is kept if any account student has that BusStopRunV, not only this student.
-            if (!(accountStudents.Find(c => c.BusStopRunV == bsrvGuid) is not null))
+            // A stop is kept only while this student still has that BusStopRunV.
+            if (!(accountStudents.Find(c => c.StudentGuid == studentGuid && c.BusStopRunV == bsrvGuid) is not null))
                 toRemoveI.Add(bsrvGuid);
         }
 

@@ -69,7 +69,8 @@ public static class DistanceUtil
             return 0;
         }
         var theta = lon1 - lon2;
-        var dist = Math.Acos(Math.Sin(degToRad(lat1)) * Math.Sin(degToRad(lat2)) + Math.Cos(degToRad(lat1)) * Math.Cos(degToRad(lat2)) * Math.Cos(degToRad(theta))); 
+        // Rounding can push the cosine of a tiny arc just past 1, so it is kept in Acos's range.
+        var dist = Math.Acos(Math.Clamp(Math.Sin(degToRad(lat1)) * Math.Sin(degToRad(lat2)) + Math.Cos(degToRad(lat1)) * Math.Cos(degToRad(lat2)) * Math.Cos(degToRad(theta)), -1, 1)); 
         dist = radToDeg(dist);
         // Arc length in degrees times metres per degree of a great circle; 111189.57696 equals
         // EarthRadius * PI / 180, so 1 degree is about 111.19 km.
@@ -141,12 +142,17 @@ public static class DistanceUtil
 
         var B_Bearing = Math.Atan2(Math.Sin(DestLongRad - OtherLongRad) * Math.Cos(DestLatRad), Math.Cos(OtherLatRad) * Math.Sin(DestLatRad) - Math.Sin(OtherLatRad) * Math.Cos(DestLatRad) * Math.Cos(DestLongRad - OtherLongRad));
         // dTrue is the great-circle distance from A to the point, in metres.
-        var dTrue = Math.Acos(Math.Sin(OtherLatRad) * Math.Sin(LatRad) + Math.Cos(OtherLatRad) * Math.Cos(LatRad) * Math.Cos(LongRad - OtherLongRad)) * R;
+        var dTrue = Math.Acos(Math.Clamp(Math.Sin(OtherLatRad) * Math.Sin(LatRad) + Math.Cos(OtherLatRad) * Math.Cos(LatRad) * Math.Cos(LongRad - OtherLongRad), -1, 1)) * R;
+        // dAlong is how far along the A-to-B great circle the point's foot lies: the cross-track
+        // distance dCross is taken off dTrue, and a point behind A gives a negative distance.
+        var P_Bearing = Math.Atan2(Math.Sin(LongRad - OtherLongRad) * Math.Cos(LatRad), Math.Cos(OtherLatRad) * Math.Sin(LatRad) - Math.Sin(OtherLatRad) * Math.Cos(LatRad) * Math.Cos(LongRad - OtherLongRad));
+        var dCross = Math.Asin(Math.Sin(dTrue / R) * Math.Sin(P_Bearing - B_Bearing)) * R;
+        var dAlong = Math.Acos(Math.Clamp(Math.Cos(dTrue / R) / Math.Cos(dCross / R), -1, 1)) * R * Math.Sign(Math.Cos(P_Bearing - B_Bearing));
 
-        // Moves from A along the A-to-B bearing by dTrue, so the result lies on the great circle
-        // through A and B at the point's distance from A.
-        var pTrue = Math.Asin(Math.Sin(OtherLatRad) * Math.Cos(dTrue / R) + Math.Cos(OtherLatRad) * Math.Sin(dTrue / R) * Math.Cos(B_Bearing));
-        var pLong = OtherLongRad + Math.Atan2(Math.Sin(B_Bearing) * Math.Sin(dTrue / R) * Math.Cos(OtherLatRad), Math.Cos(dTrue / R) - Math.Sin(OtherLatRad) * Math.Sin(pTrue));
+        // Moves from A along the A-to-B bearing by dAlong, so the result is the point's
+        // perpendicular projection on the great circle through A and B.
+        var pTrue = Math.Asin(Math.Sin(OtherLatRad) * Math.Cos(dAlong / R) + Math.Cos(OtherLatRad) * Math.Sin(dAlong / R) * Math.Cos(B_Bearing));
+        var pLong = OtherLongRad + Math.Atan2(Math.Sin(B_Bearing) * Math.Sin(dAlong / R) * Math.Cos(OtherLatRad), Math.Cos(dAlong / R) - Math.Sin(OtherLatRad) * Math.Sin(pTrue));
 
 
         return new LatLong(pTrue * 180.0 / Math.PI, pLong * 180.0 / Math.PI);

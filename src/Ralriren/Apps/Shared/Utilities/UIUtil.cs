@@ -23,9 +23,8 @@ namespace Ralriren.Apps.Shared.Utilities
             if(Application.Current?.MainPage == null)
             {
                 Logger.Error("UIUtil.QuestionPrompt - Application.Current.MainPage is null - called from non-UI thread?");
+                return false;
             }
-            // Execution reaches this call even after the null check logs an error, so a missing
-            // MainPage still fails here; the check only adds a log entry first.
             return await Application.Current.MainPage.DisplayAlert(title, message, yesText, noText);
         }
         public static async Task InfoPrompt(string title, string message, string buttonText = null)

@@ -75,7 +75,7 @@ namespace Ralriren.Apps.Shared.Web
                     return await ProcessResponse(response, new Dictionary<string, object> { ["request"] = uri });
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }
@@ -129,7 +129,7 @@ namespace Ralriren.Apps.Shared.Web
                     }
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }
@@ -173,7 +173,7 @@ namespace Ralriren.Apps.Shared.Web
                     return;
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }
@@ -259,9 +259,9 @@ namespace Ralriren.Apps.Shared.Web
 
                     if (headers != null)
                     {
-                        // Headers are added to the error context before being sent, so a failed
-                        // call reports exactly what was sent.
-                        errorContext.Add("headers", headers);
+                        // Only the header names go into the error context; their values, which may
+                        // hold credentials, are kept out of reports as the password is.
+                        errorContext.Add("headers", headers.Keys.ToList());
 
                         foreach (var (key, value) in headers)
                         {
@@ -281,7 +281,7 @@ namespace Ralriren.Apps.Shared.Web
                     }
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }
@@ -358,7 +358,7 @@ namespace Ralriren.Apps.Shared.Web
                     }
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }
@@ -442,7 +442,7 @@ namespace Ralriren.Apps.Shared.Web
                     }
                 }
             }
-            catch (TaskCanceledException ex)
+            catch (TaskCanceledException ex) when (!cancellationToken.IsCancellationRequested)
             {
                 throw new RequestTimeoutException(ex);
             }

@@ -633,9 +633,9 @@ public class FakeTracker
             SchoolStopServicedText = "",
             StopLatitude = OliviaStopLatitude,
             StopLongitude = OliviaStopLongitude,
-            PlannedRunStartTime = dtStart + new TimeSpan(0, 1, 0),
         };
         (s.BusLatitude, s.BusLongitude, s.BusPath, s.ETATime, s.BusHeading) = OliviaStopPoints(time);
+        s.PlannedRunStartTime = dtStart + new TimeSpan(0, 1, 0);
 
         var dist = BusToStopMeters(s);
         // Unlike the Canadian branch, ETAAvailable stays false outside the radius, and beyond 120
@@ -758,8 +758,8 @@ public class FakeTracker
     private static bool bAlbertPrompted;
 
     /// <summary>
-    /// trackerSettings may be null, but the student with a radius indexes settings directly. A null
-    /// or incomplete data value therefore fails when the ETAs are built.
+    /// trackerSettings may be null, or hold no data; the demo's own settings stand in then, since
+    /// the student with a radius indexes them directly.
     /// </summary>
     public SubscriberETAInformation2 GetDemoETAs(DateTime time, TrackerSettings trackerSettings)
     {
@@ -767,8 +767,8 @@ public class FakeTracker
         {
             alerts = GetDemoAlerts(),
             studentETAs = bCanDemo
-                ? GetCanETAs(time, trackerSettings?.data)
-                : GetUSETAs(time, trackerSettings?.data)
+                ? GetCanETAs(time, trackerSettings?.data ?? GetChipmunkUserSettings())
+                : GetUSETAs(time, trackerSettings?.data ?? GetChipmunkUserSettings())
         };
     }
 }

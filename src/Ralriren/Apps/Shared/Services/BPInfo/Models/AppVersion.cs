@@ -63,23 +63,31 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
       rval.BuildString = sBuild;
       rval.DisplayString = sDisplay;
 
-      // Parsing sits outside the try, so a non-numeric part such as "3.2-beta" throws here instead
-      // of returning ErrorAppVersion. Parts past the third are ignored.
-      var components = sDisplay.Split('.');
-      switch (components.Length)
+      // A missing display string or a non-numeric part such as "3.2-beta" gives ErrorAppVersion.
+      // Parts past the third are ignored.
+      try
       {
-        case 1:
-          rval.Major = int.Parse(components[0]);
-          break;
-        case 2:
-          rval.Major = int.Parse(components[0]);
-          rval.Minor = int.Parse(components[1]);
-          break;
-        default:
-          rval.Major = int.Parse(components[0]);
-          rval.Minor = int.Parse(components[1]);
-          rval.Build = int.Parse(components[2]);
-          break;
+        var components = sDisplay.Split('.');
+        switch (components.Length)
+        {
+          case 1:
+            rval.Major = int.Parse(components[0]);
+            break;
+          case 2:
+            rval.Major = int.Parse(components[0]);
+            rval.Minor = int.Parse(components[1]);
+            break;
+          default:
+            rval.Major = int.Parse(components[0]);
+            rval.Minor = int.Parse(components[1]);
+            rval.Build = int.Parse(components[2]);
+            break;
+        }
+      }
+      catch (Exception ex)
+      {
+        Logger.Error($"{nameof(GetCurrentAppVersion)}()", ex);
+        return ErrorAppVersion;
       }
 
       return rval;

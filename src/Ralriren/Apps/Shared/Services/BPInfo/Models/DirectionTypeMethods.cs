@@ -118,7 +118,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
                 case (DirectionType.EXIT9):
                     return Translations.DirectionNinthExit;
                 case (DirectionType.EXIT10):
-                    return Translations.DirectionExitOnto;
+                    return Translations.DirectionTenthExit;
                 case (DirectionType.END):
                     return Translations.DirectionEnd;
                 // ACTION_UNKNOWN is listed but returns the same empty string as the default.

@@ -89,7 +89,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
         }
 
         /// <summary>
-        /// Finds the API entry equal to this one (same kind, Guid and identifier) and copies its
+        /// Finds the API entry for the same route or run (same kind and Guid) and copies its
         /// RouteRunID onto the held route or run. Does nothing when unset, when the list has no
         /// entries, or when no match is found.
         /// </summary>
@@ -97,7 +97,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
         {
             if (IsByRoute == null || apiRouteRuns.IsNullOrEmpty())
                 return;
-            var me = apiRouteRuns.Find(x => Equals(x));
+            var me = apiRouteRuns.Find(x => x.IsByRoute == IsByRoute && x.RouteRunGuid() == RouteRunGuid());
             if (me == null)
                 return;
             if ((bool)IsByRoute)

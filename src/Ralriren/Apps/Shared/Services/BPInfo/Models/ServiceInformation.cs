@@ -97,10 +97,10 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             {
                 if(IsTracker)
                 {
-                    return Major >= 12 && Minor >= 4;
+                    return this >= new ServiceInformation(12, 4, 0, 0);
                 }
 
-                return Major >= 3 && Minor >= 8;
+                return this >= new ServiceInformation(3, 8, 0, 0);
             }
         }
 
@@ -110,13 +110,14 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             get
             {
                 // Tracker reports its feature level directly as Major.Minor. Other services use
-                // 3.x, so level 12.3 is 3.7, 12.2 is 3.6, 12.1 is 3.5 and 12.0 is 3.4.
+                // 3.x, so level 12.3 is 3.7, 12.2 is 3.6, 12.1 is 3.5 and 12.0 is 3.4. Each level
+                // is compared as a whole version, so any later version, 13.0 or 4.0 say, holds it.
                 if (IsTracker)
                 {
-                    return Major >= 12 && Minor >= 3;
+                    return this >= new ServiceInformation(12, 3, 0, 0);
                 }
 
-                return Major >= 3 && Minor >= 7;
+                return this >= new ServiceInformation(3, 7, 0, 0);
             }
         }
 
@@ -126,11 +127,11 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             {
                 if (IsTracker)
                 {
-                    return Major >= 12 && Minor >= 2 && Build >= 1;
+                    return this >= new ServiceInformation(12, 2, 1, 0);
                 }
 
-                // For services other than Tracker, level 12.2.1 also needs Build 2 or more.
-                return Major >= 3 && Minor >= 6 && Build >= 2;
+                // For services other than Tracker, level 12.2.1 is 3.6 with Build 2 or more.
+                return this >= new ServiceInformation(3, 6, 2, 0);
             }
         }
 
@@ -140,10 +141,10 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             {
                 if (IsTracker)
                 {
-                    return Major >= 12 && Minor >= 2;
+                    return this >= new ServiceInformation(12, 2, 0, 0);
                 }
 
-                return Major >= 3 && Minor >= 6;
+                return this >= new ServiceInformation(3, 6, 0, 0);
             }
         }
 
@@ -153,10 +154,10 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             {
                 if (IsTracker)
                 {
-                    return Major >= 12 && Minor >= 1;
+                    return this >= new ServiceInformation(12, 1, 0, 0);
                 }
 
-                return Major >= 3 && Minor >= 5;
+                return this >= new ServiceInformation(3, 5, 0, 0);
             }
         }
 
@@ -166,10 +167,10 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
             {
                 if (IsTracker)
                 {
-                    return Major >= 12 && Minor >= 0;
+                    return this >= new ServiceInformation(12, 0, 0, 0);
                 }
 
-                return Major >= 3 && Minor >= 4;
+                return this >= new ServiceInformation(3, 4, 0, 0);
             }
         }
         #endregion
@@ -188,7 +189,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
         /// <summary>
         /// Compares Major, then Minor, then Build, then Revision, and the first part that differs
         /// decides. Name and Description are ignored. Both operands are dereferenced, so neither
-        /// may be null.
+        /// may be null; only == and != take a null.
         /// </summary>
         public static bool operator <(ServiceInformation lhs, ServiceInformation rhs)
         {
@@ -218,7 +219,10 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
 
         public static bool operator ==(ServiceInformation lhs, ServiceInformation rhs)
         {
-            // Equal means the same four numbers. Name and Description take no part.
+            // Equal means the same four numbers. Name and Description take no part. Null equals
+            // only null.
+            if (lhs is null || rhs is null)
+                return lhs is null && rhs is null;
             return (lhs.Major == rhs.Major) && (lhs.Minor == rhs.Minor) && (lhs.Build == rhs.Build) && (lhs.Revision == rhs.Revision);
         }
 
@@ -254,7 +258,7 @@ namespace Ralriren.Apps.Shared.Services.BPInfo.Models
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return HashCode.Combine(Major, Minor, Build, Revision);
         }
         #endregion
     }

@@ -54,13 +54,16 @@ public class TemplateWithTemplateGroup
     }
 
     /// <summary>
-    /// Compares against a Template by TemplateId and VersionId.
+    /// Compares against a Template, or another TemplateWithTemplateGroup, by TemplateId and VersionId.
     /// </summary>
     public override bool Equals(object obj)
     {
-        return obj is Template template &&
+        return (obj is Template template &&
                TemplateId == template.TemplateId &&
-               VersionId == template.VersionId;
+               VersionId == template.VersionId) ||
+               (obj is TemplateWithTemplateGroup other &&
+               TemplateId == other.TemplateId &&
+               VersionId == other.VersionId);
     }
 
     public override int GetHashCode()
