@@ -213,8 +213,11 @@ namespace Chipmunk
             }
             catch (Exception e)
             {
-                // A failed fetch yields null rather than throwing, so readers of trackerSettings
-                // must handle null.
+                // A failed fetch is logged and yields null rather than throwing, so readers of
+                // trackerSettings must handle null. The getter is dropped, so a later read tries
+                // again.
+                Util.LogError("TrackerSettingsTask", e);
+                trackerSettingsGetter = null;
                 return null;
             }
         }
@@ -238,7 +241,7 @@ namespace Chipmunk
                     }
                     if (trackerSettingsGetter != null)
                     {
-                        _trackerSettings = trackerSettingsGetter.WaitForResult();
+                        _trackerSettings = trackerSettingsGetter?.WaitForResult();
                     }
                 }
                 return _trackerSettings;

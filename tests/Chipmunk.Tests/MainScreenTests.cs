@@ -148,6 +148,15 @@ public class MainScreenTests
 
         Assert.Contains("Bus Position", on.Tap("[image refreshcircle.png]"));
         Assert.Contains("ChooseRadiusPage", on.Tap("[image editcircle.png]"));
+
+        // With no ETAs left the map drops its pins, on the refresh and when it shows again.
+        on.Do("back");
+        on.Unlink("Liam");
+        on.Unlink("Emma");
+        Thread.Sleep(3100);
+        on.Tap("[image refreshcircle.png]");
+        on.Do("tab 2");
+        Assert.DoesNotContain("Position", on.Do("tab 1"));
     }
 
     [Fact]
@@ -214,6 +223,23 @@ public class MainScreenTests
     }
 
     [Fact]
+    public async Task FailedETAFetchChecksTheSavedLoginAgainAndSendsAChangedPasswordToSignIn()
+    {
+        await using var on = await OnPhone.Start();
+        on.LogIn("Lakeview County", password: "Lakeview#2024");
+        lock (on.Store)
+        {
+            var lakeview = on.Store.FindClient("lakeview")!;
+            var parent = ServerStore.FindAccount(lakeview, "parent@example.com")!;
+            parent.Password = "Changed#2025";
+            on.Store.RevokeTokens(lakeview, parent);
+        }
+        OAuth2.TokenObtainedUtc = DateTime.UtcNow.AddMinutes(-1);
+        Thread.Sleep(3100);
+        Assert.Contains("QuickCodePage", on.Tap("[image refreshcircle.png]"));
+    }
+
+    [Fact]
     public async Task DemoCodeRunsTheTabsWithoutTheServerAndSignsOutToWelcome()
     {
         await using var on = await OnPhone.Start();
@@ -224,6 +250,10 @@ public class MainScreenTests
         Assert.Contains("Bus Position", on.Do("tab 1"));
         Assert.Contains("Rebecca Smith | Grade 10", on.Do("tab 3"));
         Assert.Contains("Severe Weather Warning", on.Do("tab 4"));
+
+        // A later start in demo mode goes straight to the main page.
+        on.Boot();
+        on.Phone.WaitFor("ETAPage");
         on.Do("menu");
         Assert.Contains("WelcomePage", on.Tap("row: Logout"));
     }

@@ -151,6 +151,13 @@ public class SettingsTests
         Assert.Equal(3, messages.Count);
         Assert.Equal(2, messages.Count(m => m["Message"]!.GetValue<string>() == "No bus for both tomorrow"));
         Assert.True(on.Screen.IndexOf("row: No bus for both tomorrow") < on.Screen.IndexOf("row: Emma is sick today"));
+
+        // A message the server refuses is reported, and the text stays for another try.
+        on.OnServer((s, c) => c.ChipmunkSettings["ParentMessagesEnabled"] = false);
+        on.Type("Type message here", "Late again");
+        on.Tap("sent.png");
+        Assert.Contains(Translations.FailedToSendMessage, on.Screen);
+        Assert.Contains("Entry \"Type message here\": Late again", on.Do("OK"));
     }
 
     [Fact]

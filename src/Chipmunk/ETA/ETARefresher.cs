@@ -17,6 +17,8 @@ namespace Chipmunk.ETA
     {
         private static bool LoopRunning = false;
         private static bool LoopPaused = false;
+        /// <summary>Counts the loops started; only the newest one keeps running.</summary>
+        private static int LoopNumber = 0;
         private static Dictionary<RefreshPage, Func<Task>> refreshTasks;
 
         private static bool SetupOK = false;
@@ -92,7 +94,8 @@ namespace Chipmunk.ETA
 
         public static void KillLoop()
         {
-            // The loop notices this only at its next one-second tick and then exits.
+            // The loop notices this only at its next one-second tick and then exits, even when a
+            // new loop was started in the meantime.
             LoopRunning = false;
             LoopPaused = false;
         }
@@ -114,6 +117,9 @@ namespace Chipmunk.ETA
                 {
                     if (!SetupOK)
                         await TestSetup();
+                    // A failed check has paused the loop and opened the sign-in page.
+                    if (!SetupOK)
+                        return;
 
                     try
                     {
@@ -156,6 +162,7 @@ namespace Chipmunk.ETA
         /// </summary>
         private static async void RefreshLoop()
         {
+            int loopNumber = ++LoopNumber;
 
             // MinValue means no update has been scheduled yet, so the first tick refreshes
             // immediately.
@@ -164,8 +171,9 @@ namespace Chipmunk.ETA
                 App.nextAutoUpdate = DateTime.Now;
             }
 
-            // Ends when auto refresh is off, the loop is killed or the user is signed out.
-            while (ShowRefreshCountdown && LoopRunning && (bool)XamSettings.SignedIn)
+            // Ends when auto refresh is off, the loop is killed or replaced by a newer one, or the
+            // user is signed out.
+            while (ShowRefreshCountdown && LoopRunning && loopNumber == LoopNumber && (bool)XamSettings.SignedIn)
             {
                 if (!LoopPaused)
                 {

@@ -88,7 +88,9 @@ namespace Chipmunk.ETA
             }
             catch (System.Exception ex)
             {
+                // Rethrown, so the refresher rechecks the endpoint and the saved login.
                 Util.LogError("RetrieveETAsOld", ex);
+                throw;
             }
         }
 
@@ -146,7 +148,9 @@ namespace Chipmunk.ETA
                 }
                 else
                 {
+                    // Rethrown, so the refresher rechecks the endpoint and the saved login.
                     Util.LogError("RetrieveETAsNew", ex);
+                    throw;
                 }
             }
         }

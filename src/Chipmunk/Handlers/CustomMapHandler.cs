@@ -33,6 +33,9 @@ namespace Chipmunk.Handlers
 
         public List<Marker> Markers { get; } = new List<Marker>();
 
+        /// <summary>Counts the pin updates, so an image that loads after a newer update adds no marker.</summary>
+        private int pinsUpdate;
+
         internal static Bundle Bundle { get; set; }
 
         protected override MapView CreatePlatformView()
@@ -65,6 +68,7 @@ namespace Chipmunk.Handlers
                     marker.Remove();
                 }
                 customMapHandler.Markers.Clear();
+                customMapHandler.pinsUpdate++;
                 customMapHandler.AddPins(map.Pins);
             }
         }
@@ -77,6 +81,7 @@ namespace Chipmunk.Handlers
             if (Map == null || MauiContext == null)
                 return;
 
+            int update = pinsUpdate;
             foreach (var pin in mapPins)
             {
                 if (pin.ToHandler(MauiContext) is IMapPinHandler pinHandler)
@@ -86,9 +91,12 @@ namespace Chipmunk.Handlers
                     {
                         // The marker is added only in the image callback, so a CustomPin whose
                         // ImageSource is null never gets a marker, and markers from custom images
-                        // can arrive after this loop ends.
+                        // can arrive after this loop ends; one that arrives after a newer pin
+                        // update is dropped.
                         customPin.ImageSource?.LoadImage(MauiContext, result =>
                         {
+                            if (update != pinsUpdate)
+                                return;
                             // If the image fails to load or is not a bitmap, the marker is still
                             // added with the handler's default icon.
                             if (result?.Value is BitmapDrawable icon)
@@ -165,9 +173,9 @@ namespace Chipmunk.Handlers
                         markerOptions.SetIcon(BitmapDescriptorFactory.FromResource(Resource.Drawable.markerPoint_up_left));
                     }
 
-                    // The marker is also rotated by the full heading on top of the directional
-                    // icon chosen above.
-                    markerOptions.SetRotation(rotation);
+                    // The icon chosen above already points to the nearest 45 degrees, so the
+                    // marker is turned only by what the heading is off that direction.
+                    markerOptions.SetRotation(rotation - 45 * (int)Math.Round(rotation / 45.0));
                 }
                 else
                 {

@@ -254,12 +254,14 @@ namespace Chipmunk.Models
         }
 
         /// <summary>
-        /// Both operands must be non-null because they are dereferenced directly. BusPath and
-        /// ETAUnavailableReason are not compared but Expanded is. ExpectedTime brings in both the
-        /// formatted arrival and whether a message is set.
+        /// Null is equal only to null. BusPath and ETAUnavailableReason are not compared but
+        /// Expanded is. ExpectedTime brings in both the formatted arrival and whether a message is
+        /// set.
         /// </summary>
         public static bool operator ==(StudentETA a, StudentETA s)
         {
+            if (a is null || s is null)
+                return a is null && s is null;
             return a.StudentGuid == s.StudentGuid
                 && a.StudentName == s.StudentName
                 && a.StopDescription == s.StopDescription

@@ -224,10 +224,11 @@ namespace Chipmunk.Models
         public static bool operator <(StudentETA2 a, StudentETA2 s)
         {
             // Orders by arrival time, then StudentGuid, then StopGuid. Items that tie on all three
-            // return false both ways, so the order stays strict for sorting.
-            if (a.ExpectedArrival != s.ExpectedArrival)
+            // return false both ways, so the order stays strict for sorting. The arrival times are
+            // compared through ETATime, which orders them the same without reading the clock twice.
+            if (a.ETATime != s.ETATime)
             {
-                return a.ExpectedArrival < s.ExpectedArrival;
+                return a.ETATime < s.ETATime;
             }
             else if (a.StudentGuid != s.StudentGuid)
             {

@@ -14,9 +14,9 @@ public static class TaskExtensions
         {
             await task.ConfigureAwait(returnToCallingContext);
         }
-        catch(Exception ex) when (onException != null)
+        catch(Exception ex)
         {
-            onException(ex);
+            onException?.Invoke(ex);
         }
     }
 }

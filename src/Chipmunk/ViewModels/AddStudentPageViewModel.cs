@@ -509,11 +509,11 @@ namespace Chipmunk.ViewModels
                     if (gradesVisible && Grades != null)
                         gradeGuid = Grades.FirstOrDefault(g => { return g.GradeName == grade; })?.GradeGuid ?? Guid.Empty;
                     int streetNumberInt = 0;
-                    // A street number that does not parse sets an error, but the request still
-                    // goes ahead with 0 as the street number.
+                    // A street number that does not parse sets an error, and no request is sent.
                     if (streetNumberVisible && !int.TryParse(streetNumber, out streetNumberInt))
                     {
                         ErrorMessage = Translations.InvalidStreetNumber;
+                        return;
                     }
                     // Only one of the two ID fields is visible for any type, so the alternate ID
                     // is sent in the student ID slot.

@@ -333,8 +333,12 @@ namespace Chipmunk.ViewModels
             {
                 this.Student = this.StudentList[0];
                 studentPicker.SelectedIndex = 0;
-                this.Stop = this.StopList[0];
-                stopPicker.SelectedIndex = 0;
+                // A first student with no stops leaves no stop to select.
+                if (this.StopList.Count > 0)
+                {
+                    this.Stop = this.StopList[0];
+                    stopPicker.SelectedIndex = 0;
+                }
             }
 
             this.StudentListEnabled = true;

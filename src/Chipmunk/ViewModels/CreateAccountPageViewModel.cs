@@ -202,8 +202,8 @@ namespace Chipmunk.ViewModels
 
                 if (!EmailUtil.IsValidEmail(email))
                 {
-                    Logger.Log("CreateAccountAttempt", errorMessage);
                     SetErrorMessage(Translations.EmailIsInvalidFormat);
+                    Logger.Log("CreateAccountAttempt", errorMessage);
                     return;
                 }
                 // An earlier message is cleared before the password checks so a stale error does
@@ -212,8 +212,8 @@ namespace Chipmunk.ViewModels
                 // password and confirmation must match
                 if (password != confirmPassword)
                 {
-                    Logger.Log("CreateAccountAttempt", errorMessage);
                     SetErrorMessage(Translations.PasswordsDoNotMatch);
+                    Logger.Log("CreateAccountAttempt", errorMessage);
                     return;
                 }
 
@@ -249,8 +249,8 @@ namespace Chipmunk.ViewModels
                 // user sees a generic failure message.
                 if (!await App.Authentication!.CreateAccount(email, password, Translator.GetDefaultLanguageId(), false))
                 {
-                    Logger.Log("CreateAccountAttempt", errorMessage);
                     SetErrorMessage(Translations.FailedToCreateAccount);
+                    Logger.Log("CreateAccountAttempt", errorMessage);
                     return;
                 }
 
@@ -277,8 +277,8 @@ namespace Chipmunk.ViewModels
             catch (Exception x)
             {
                 Chipmunk.Utilities.Util.LogError(x);
-                Logger.Log("CreateAccountAttempt", errorMessage);
                 SetErrorMessage(x.Message);
+                Logger.Log("CreateAccountAttempt", errorMessage);
                 return;
             }
             finally

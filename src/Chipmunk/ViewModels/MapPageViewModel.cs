@@ -103,6 +103,7 @@ public class MapPageViewModel : PageViewModel
                 Student = "";
                 ETAText = "";
                 map.MapElements.Clear();
+                map.Pins.Clear();
             }
         }
         catch (Exception e)
@@ -166,6 +167,8 @@ public class MapPageViewModel : PageViewModel
             StudentListEnabled = false;
             ETAText = Translations.ETAUnavailable;
             ETATextColor = Colors.Red;
+            map.MapElements.Clear();
+            map.Pins.Clear();
             map.MoveToRegion(MAUIMapUtilities.NorthAmerica);
         }
 

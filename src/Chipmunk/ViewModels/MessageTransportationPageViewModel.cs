@@ -141,11 +141,12 @@ namespace Chipmunk.ViewModels
                 StudentList.Add(Translations.MultipleStudents);
 
                 // Get all subscriber Children
+                subscriberChildren = new List<SubscriberChild>();
                 if (!(bool)XamSettings.DemoMode)
                 {
                     // The service result replaces the list; it is not merged into it. In demo mode
-                    // subscriberChildren keeps its earlier contents and the three samples are
-                    // added again, so the list grows each time the page appears.
+                    // the three samples fill the list emptied above, so it does not grow each time
+                    // the page appears.
                     subscriberChildren = await App.BPInfoService.GetStudents();
                 }
                 else if (XamSettings.QuickCode.Value.Equals("Demo", StringComparison.OrdinalIgnoreCase))
@@ -243,12 +244,12 @@ namespace Chipmunk.ViewModels
         /// <summary>
         /// Command for when a parent sends a message to a transportation office
         /// </summary>
-        public void OnSendCommand()
+        public async void OnSendCommand()
         {
-            // This blocks the calling thread until SendCommand has finished, including the server
-            // round trip. SendCommand runs on a thread-pool thread, so the property setters and
-            // the Messages.Insert inside it run off the UI thread.
-            Task.Run(() => SendCommand()).GetAwaiter().GetResult();
+            // SendCommand runs on the calling (UI) thread without blocking it during the server
+            // round trip, so its property setters, the Messages.Insert and its alerts stay on the
+            // UI thread.
+            await SendCommand();
         }
 
         /// <summary>
@@ -259,7 +260,6 @@ namespace Chipmunk.ViewModels
             StartCommand();
             try
             {
-                // This function will stall the UI
                 // Resolve their Student GUID
                 Guid studentGuid = Guid.Empty;
                 // When "all students" is chosen, or no name matches, Guid.Empty and this literal
@@ -268,8 +268,7 @@ namespace Chipmunk.ViewModels
                 DateTime messageSendTime = DateTime.Now;
 
                 // The placeholder means no student is chosen. The alert is posted to the main
-                // thread because this method runs on a pool thread, and the return still passes
-                // through finally, so EndCommand runs.
+                // thread, and the return still passes through finally, so EndCommand runs.
                 if (Student == Translations.SelectPlaceholder)
                 {
                     // They haven't selected a student
@@ -332,8 +331,6 @@ namespace Chipmunk.ViewModels
             catch (Exception e)
             {
                 Util.LogError(e);
-                // Unlike the other alerts, this one is awaited directly from the pool thread and
-                // is not marshalled to the main thread.
                 await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert(Translations.FailedToSendMessage, Translations.FailedToSendMessageBlurb, Translations.Ok);
             }
             finally

@@ -198,10 +198,11 @@ namespace Chipmunk.ViewModels
             StartCommand();
             try
             {
-                // Success is logged even when the call returns false, because only an exception
-                // takes the error path.
+                // A false return is reported as an unknown error.
                 success = await App.Authentication.SendVerificationCode(email, "");
-                Logger.Log("ReSendVerificationCode", "Success");
+                Logger.Log("ReSendVerificationCode", success ? "Success" : "UnknownError");
+                if (!success)
+                    await Microsoft.Maui.Controls.Application.Current.MainPage.DisplayAlert(Translations.SetPassword, Translations.UnknownErrorOccurredMsg, Translations.Ok);
             }
             catch (Exception e)
             {
@@ -226,7 +227,7 @@ namespace Chipmunk.ViewModels
             if (success)
             {
                 // The confirmation alert is shown only when the call returned true. An exception,
-                // or a false result, shows either an error alert or nothing.
+                // or a false result, shows an error alert instead.
                 NotifyEmailHasBeenSent();
             }
         }

@@ -435,6 +435,10 @@ namespace Chipmunk.ViewModels
 			catch (Exception e)
 			{
 				Util.LogError(e);
+				ValidationMessage = e.Message;
+				ShowValidationMessage = true;
+				QuickCodeVerified = false;
+				ValidationMessageColor = Colors.Red;
 			}
 			finally
 			{

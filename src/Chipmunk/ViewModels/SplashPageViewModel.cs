@@ -118,7 +118,9 @@ namespace Chipmunk.ViewModels
                     {
                         Logger.Info("Startup: not first time. Checking endpoint.");
                         await TestEndpointConnection();
-                        if (!EndpointGood)
+                        // Demo mode needs no endpoint, so only a live client's failed test stops
+                        // here.
+                        if (!EndpointGood && !XamSettings.DemoMode)
                         {
                             Logger.Info("Startup: Endpoint connection test failed");
                             Application.Current.MainPage = new NavigationPage(new QuickCodePage());
@@ -355,7 +357,7 @@ namespace Chipmunk.ViewModels
                         var response = await App.BPInfoService.OidcTokenLogin(Translator.GetDefaultLanguageId(), _accessToken);
 
                         var cred = new UserCredential(response.Username, response.Password);
-                        CredentialStore.StoreAsync(Constants.Get.ServiceName, cred);
+                        await CredentialStore.StoreAsync(Constants.Get.ServiceName, cred);
                     }
                     catch (Exception ex)
                     {
