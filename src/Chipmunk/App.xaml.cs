@@ -214,10 +214,8 @@ namespace Chipmunk
             catch (Exception e)
             {
                 // A failed fetch is logged and yields null rather than throwing, so readers of
-                // trackerSettings must handle null. The getter is dropped, so a later read tries
-                // again.
+                // trackerSettings must handle null.
                 Util.LogError("TrackerSettingsTask", e);
-                trackerSettingsGetter = null;
                 return null;
             }
         }
@@ -241,7 +239,10 @@ namespace Chipmunk
                     }
                     if (trackerSettingsGetter != null)
                     {
-                        _trackerSettings = trackerSettingsGetter?.WaitForResult();
+                        _trackerSettings = trackerSettingsGetter.WaitForResult();
+                        // A failed fetch drops its getter, so a later read tries again.
+                        if (_trackerSettings == null)
+                            trackerSettingsGetter = null;
                     }
                 }
                 return _trackerSettings;
