@@ -27,16 +27,16 @@ namespace Chipmunk.Views
 
             menuList = new List<MenuPageItem>();
 
-            menuList.Add(new MenuPageItem(Translations.Settings, 0));
-            menuList.Add(new MenuPageItem(Translations.Help, 3));
+            menuList.Add(new MenuPageItem(Translations.Settings, MenuItemType.Settings));
+            menuList.Add(new MenuPageItem(Translations.Help, MenuItemType.Help));
 
             if (XamSettings.AllowMessageTransportation == true)
             {
-                menuList.Add(new MenuPageItem(Translations.MessageTransportation, 1));
+                menuList.Add(new MenuPageItem(Translations.MessageTransportation, MenuItemType.MessageTransportation));
             }
 
-            menuList.Add(new MenuPageItem(Translations.SendFeedback, 4));
-            menuList.Add(new MenuPageItem(Translations.Logout, 2));
+            menuList.Add(new MenuPageItem(Translations.SendFeedback, MenuItemType.Feedback));
+            menuList.Add(new MenuPageItem(Translations.Logout, MenuItemType.SignOut));
 
             MenuItemsListView.ItemsSource = menuList;
             ListView = MenuItemsListView;

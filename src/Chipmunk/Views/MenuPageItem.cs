@@ -5,7 +5,7 @@ namespace Chipmunk.Views
         public MenuPageItem()
         {
             Title = "title";
-            TargetType = 0;
+            TargetType = MenuItemType.Settings;
         }
    
         
@@ -21,16 +21,16 @@ namespace Chipmunk.Views
                 // Any value outside 1 to 4, including the default 0, gets the settings icon.
                 switch (TargetType)
                 {
-                    case 1:
+                    case MenuItemType.MessageTransportation:
                         imageName = "chat";
                         break;
-                    case 2:
+                    case MenuItemType.SignOut:
                         imageName = "logout";
                         break;
-                    case 3:
+                    case MenuItemType.Help:
                         imageName = "help";
                         break;
-                    case 4:
+                    case MenuItemType.Feedback:
                         imageName = "feedback";
                         break;
                     default:
