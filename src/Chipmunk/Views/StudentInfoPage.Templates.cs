@@ -275,7 +275,7 @@ namespace Chipmunk.Views
         {
             // Both star rows split the height evenly; the auto column fits the icon and the star
             // column takes the remaining width.
-            var grid0 = new Grid
+            var grid = new Grid
             {
                 RowDefinitions =
                 {
@@ -290,23 +290,21 @@ namespace Chipmunk.Views
                 ColumnSpacing = 10d,
             };
 
-            // image0
-            var image0 = new Image
+            var addressImage = new Image
             {
                 Aspect = Aspect.AspectFit,
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.StartAndExpand,
                 Margin = new Thickness(10d, 2d, 5d, 0d),
             };
-            Grid.SetRow(image0, 0);
-            Grid.SetColumn(image0, 0);
+            Grid.SetRow(addressImage, 0);
+            Grid.SetColumn(addressImage, 0);
             // If neither dictionary holds "address", the source is set to null and the row shows
             // no icon.
-            image0.SetValue(Image.SourceProperty, FindResource("address"));
-            grid0.Children.Add(image0);
+            addressImage.SetValue(Image.SourceProperty, FindResource("address"));
+            grid.Children.Add(addressImage);
 
-            // label0
-            var label0 = new Label
+            var addressTitleLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Colors.Black,
@@ -314,26 +312,25 @@ namespace Chipmunk.Views
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 VerticalOptions = LayoutOptions.Center,
             };
-            Grid.SetRow(label0, 0);
-            Grid.SetColumn(label0, 1);
+            Grid.SetRow(addressTitleLabel, 0);
+            Grid.SetColumn(addressTitleLabel, 1);
             // The path comes from nameof, so renaming the property keeps this binding in step.
-            label0.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressTitle)));
-            grid0.Children.Add(label0);
+            addressTitleLabel.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressTitle)));
+            grid.Children.Add(addressTitleLabel);
 
-            // label1
-            var label1 = new Label
+            var addressValueLabel = new Label
             {
                 HorizontalOptions = LayoutOptions.Start,
                 TextColor = Colors.Black,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
                 LineBreakMode = LineBreakMode.WordWrap,
             };
-            Grid.SetRow(label1, 1);
-            Grid.SetColumn(label1, 1);
-            label1.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressValue), BindingMode.OneWay));
-            grid0.Children.Add(label1);
+            Grid.SetRow(addressValueLabel, 1);
+            Grid.SetColumn(addressValueLabel, 1);
+            addressValueLabel.SetBinding(Label.TextProperty, new Binding(nameof(StudentAddress.AddressValue), BindingMode.OneWay));
+            grid.Children.Add(addressValueLabel);
 
-            return grid0;
+            return grid;
         }
 
         /// <summary>
