@@ -85,21 +85,21 @@ class DemoModeData
 				// holding the set built at the last reset; if that list is empty, results stays
 				// empty and nothing moves. Cast throws InvalidCastException if any element is not
 				// a StudentETA.
-				results.AddRange(((System.Collections.IEnumerable) App.studentETAs).Cast<StudentETA>());
+				results.AddRange(App.studentETAs.Cast<StudentETA>());
 				// The elapsed time since the last build picks the window. Windows are 15 seconds
 				// wide: 15–30, 30–45 and so on up to 285–300. For example, a call 100 seconds
 				// after the reset falls in the 90–105 window.
-				TimeSpan timeSpan = now - App.lastDemoETAReset;
+				TimeSpan elapsed = now - App.lastDemoETAReset;
 				// Before 15 seconds no window matches, so the entries go back exactly as they were
 				// built at the reset.
-				if (timeSpan.TotalSeconds >= 15.0)
+				if (elapsed.TotalSeconds >= 15.0)
 				{
 					// Windows write absolute positions and whole paths, not offsets from the
 					// previous call. Skipping a window or hitting one twice therefore gives the
 					// same result for position and path; the bus simply jumps to that window's
 					// point. BusHeading is set in only some windows, so after a skipped window the
 					// heading left by an earlier window stays in place.
-					if (timeSpan.TotalSeconds < 30.0)
+					if (elapsed.TotalSeconds < 30.0)
 					{
 						// Window 15–30 s. The reset position moves back to -0:30 in the trail and
 						// the new position is appended at -0:01. Every window assigns a new list
@@ -136,7 +136,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 45.0)
+					else if (elapsed.TotalSeconds < 45.0)
 					{
 						// Window 30–45 s. The -5:00 point is dropped, so the trail keeps about the
 						// last four and a half minutes. The two newest points share the -0:29
@@ -169,7 +169,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 60.0)
+					else if (elapsed.TotalSeconds < 60.0)
 					{
 						// Window 45–60 s. The trail still ends at the previous window's point, and
 						// the bus position here is one step beyond it.
@@ -201,7 +201,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 75.0)
+					else if (elapsed.TotalSeconds < 75.0)
 					{
 						// Window 60–75 s. The oldest point sits at -4:15 with coordinates between
 						// the older -4:30 and -4:00 points. The start of the trail therefore
@@ -237,7 +237,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 90.0)
+					else if (elapsed.TotalSeconds < 90.0)
 					{
 						// Window 75–90 s; one point is appended and the trail still starts at
 						// -4:15.
@@ -275,7 +275,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 105.0)
+					else if (elapsed.TotalSeconds < 105.0)
 					{
 						// Window 90–105 s. The trail now starts at -4:00, and the two newest
 						// points share the -0:26 offset.
@@ -311,7 +311,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 120.0)
+					else if (elapsed.TotalSeconds < 120.0)
 					{
 						// Window 105–120 s; the trail starts at -3:30 and the heading is left as
 						// it was.
@@ -345,7 +345,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 135.0)
+					else if (elapsed.TotalSeconds < 135.0)
 					{
 						// Window 120–135 s; the trail starts at -3:00.
 						foreach (StudentETA eta in results)
@@ -378,7 +378,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 150.0)
+					else if (elapsed.TotalSeconds < 150.0)
 					{
 						// Window 135–150 s. The start stays at -3:00 and one point is added, so
 						// this trail is one longer than the last.
@@ -413,7 +413,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 165.0)
+					else if (elapsed.TotalSeconds < 165.0)
 					{
 						// Window 150–165 s; the trail starts at -2:30.
 						foreach (StudentETA eta in results)
@@ -450,7 +450,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 180.0)
+					else if (elapsed.TotalSeconds < 180.0)
 					{
 						// Window 165–180 s; no heading is set, so it stays at 135 if the previous
 						// window was seen.
@@ -486,7 +486,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 195.0)
+					else if (elapsed.TotalSeconds < 195.0)
 					{
 						// Window 180–195 s.
 						foreach (StudentETA eta in results)
@@ -523,7 +523,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 210.0)
+					else if (elapsed.TotalSeconds < 210.0)
 					{
 						// Window 195–210 s; the trail starts at -2:00 and the two newest points
 						// share -0:20.
@@ -561,7 +561,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 225.0)
+					else if (elapsed.TotalSeconds < 225.0)
 					{
 						// Window 210–225 s; the trail starts at -1:30.
 						foreach (StudentETA eta in results)
@@ -597,7 +597,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 240.0)
+					else if (elapsed.TotalSeconds < 240.0)
 					{
 						// Window 225–240 s. The oldest point is moved along the route, the same
 						// creeping step as the -4:15 point earlier.
@@ -635,7 +635,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 255.0)
+					else if (elapsed.TotalSeconds < 255.0)
 					{
 						// Window 240–255 s; the trail starts at -1:00.
 						foreach (StudentETA eta in results)
@@ -672,7 +672,7 @@ class DemoModeData
 							}
 						}
 					}
-					else if (timeSpan.TotalSeconds < 270.0)
+					else if (elapsed.TotalSeconds < 270.0)
 					{
 						// Window 255–270 s; the oldest point shifts again while keeping the -1:00
 						// offset.
@@ -711,7 +711,7 @@ class DemoModeData
 							}
                         }
 					}
-					else if (timeSpan.TotalSeconds < 285.0)
+					else if (elapsed.TotalSeconds < 285.0)
 					{
 						// Window 270–285 s; no heading is set, so the 145 from the previous window
 						// carries over if it was seen.
@@ -750,7 +750,7 @@ class DemoModeData
 							}
                         }
 					} 
-					else if (timeSpan.TotalSeconds <= 300)
+					else if (elapsed.TotalSeconds <= 300)
 					{
 						// Window 285–300 s, inclusive at 300 because the reset test above is
 						// strictly greater. PlannedArrival is now between 15 and 0 seconds away.
@@ -878,13 +878,13 @@ class DemoModeData
 			{
 				// Same shared-object copy as in the other set: writes below change the entries
 				// held by App.studentETAs, and an empty list means nothing moves.
-				results.AddRange(((System.Collections.IEnumerable) App.studentETAs).Cast<StudentETA>());
-				TimeSpan timeSpan = now - App.lastDemoETAReset;
+				results.AddRange(App.studentETAs.Cast<StudentETA>());
+				TimeSpan elapsed = now - App.lastDemoETAReset;
 				// Same 15-second windows as the other set; before 15 seconds the entries go back
 				// unchanged.
-				if (timeSpan.TotalSeconds >= 15.0)
+				if (elapsed.TotalSeconds >= 15.0)
 				{
-				    if (timeSpan.TotalSeconds < 30.0)
+				    if (elapsed.TotalSeconds < 30.0)
 				    {
 					    // Window 15–30 s. The -5:00 point is dropped and the new position is
 					    // appended at -0:29. Every window here sets BusHeading, so the heading
@@ -931,7 +931,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 45.0)
+				    else if (elapsed.TotalSeconds < 45.0)
 				    {
 					    // Window 30–45 s; the trail starts at -4:00 and the heading switches to 0.
 					    foreach (StudentETA eta in results)
@@ -974,7 +974,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 60.0)
+				    else if (elapsed.TotalSeconds < 60.0)
 				    {
 					    // Window 45–60 s. The position matches the previous window and only the
 					    // oldest point is dropped, so the bus appears to stand still.
@@ -1017,7 +1017,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 75.0)
+				    else if (elapsed.TotalSeconds < 75.0)
 				    {
 					    // Window 60–75 s; the heading is 85 again and one point is appended at
 					    // -0:27.
@@ -1060,7 +1060,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 90.0)
+				    else if (elapsed.TotalSeconds < 90.0)
 				    {
 					    // Window 75–90 s; the trail starts at -2:30.
 					    foreach (StudentETA eta in results)
@@ -1102,7 +1102,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 105.0)
+				    else if (elapsed.TotalSeconds < 105.0)
 				    {
 					    // Window 90–105 s; the trail starts at -2:00.
 					    foreach (StudentETA eta in results)
@@ -1144,7 +1144,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 120.0)
+				    else if (elapsed.TotalSeconds < 120.0)
 				    {
 					    // Window 105–120 s. The latitude repeats the previous window's, so the bus
 					    // moves along one line of latitude.
@@ -1187,7 +1187,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 135.0)
+				    else if (elapsed.TotalSeconds < 135.0)
 				    {
 					    // Window 120–135 s; the heading is 0 again and the trail starts at -1:13.
 					    foreach (StudentETA eta in results)
@@ -1229,7 +1229,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 150.0)
+				    else if (elapsed.TotalSeconds < 150.0)
 				    {
 					    // Window 135–150 s; the trail starts at -1:11.
 					    foreach (StudentETA eta in results)
@@ -1271,7 +1271,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 165.0)
+				    else if (elapsed.TotalSeconds < 165.0)
 				    {
 					    // Window 150–165 s; from here each window drops one point from the
 					    // one-second steps at the start.
@@ -1314,7 +1314,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 180.0)
+				    else if (elapsed.TotalSeconds < 180.0)
 				    {
 					    // Window 165–180 s.
 					    foreach (StudentETA eta in results)
@@ -1356,7 +1356,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 195.0)
+				    else if (elapsed.TotalSeconds < 195.0)
 				    {
 					    // Window 180–195 s; this and the next window set the heading to -1.
 					    foreach (StudentETA eta in results)
@@ -1398,7 +1398,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 210.0)
+				    else if (elapsed.TotalSeconds < 210.0)
 				    {
 					    // Window 195–210 s.
 					    foreach (StudentETA eta in results)
@@ -1440,7 +1440,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 225.0)
+				    else if (elapsed.TotalSeconds < 225.0)
 				    {
 					    // Window 210–225 s; the heading is 0 again and stays 0 up to 285 seconds.
 					    foreach (StudentETA eta in results)
@@ -1482,7 +1482,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 240.0)
+				    else if (elapsed.TotalSeconds < 240.0)
 				    {
 					    // Window 225–240 s.
 					    foreach (StudentETA eta in results)
@@ -1524,7 +1524,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 255.0)
+				    else if (elapsed.TotalSeconds < 255.0)
 				    {
 					    // Window 240–255 s.
 					    foreach (StudentETA eta in results)
@@ -1566,7 +1566,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 270.0)
+				    else if (elapsed.TotalSeconds < 270.0)
 				    {
 					    // Window 255–270 s.
 					    foreach (StudentETA eta in results)
@@ -1608,7 +1608,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds < 285.0)
+				    else if (elapsed.TotalSeconds < 285.0)
 				    {
 					    // Window 270–285 s.
 					    foreach (StudentETA eta in results)
@@ -1650,7 +1650,7 @@ class DemoModeData
 							    }
 					    }
 				    }
-				    else if (timeSpan.TotalSeconds <= 300)
+				    else if (elapsed.TotalSeconds <= 300)
 				    {
 					    // Window 285–300 s, inclusive at 300. The heading is back to 85, and
 					    // PlannedArrival is now between 15 and 0 seconds away.
@@ -1740,7 +1740,7 @@ class DemoModeData
         // The shared list is emptied here. results already holds its own references to the
         // entries, so the returned list is unaffected.
         App.studentETAs.Clear();
-        results.AddRange(((System.Collections.IEnumerable)App.studentETAs).Cast<StudentETA>());
+        results.AddRange(App.studentETAs.Cast<StudentETA>());
         // Earliest ExpectedArrival first. List.Sort is not stable, so entries with equal
         // ExpectedArrival can come back in either order.
         results.Sort((StudentETA lhs, StudentETA rhs) =>
