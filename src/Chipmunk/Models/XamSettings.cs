@@ -64,10 +64,10 @@ public static class XamSettings
     private static readonly bool AppRatingModalEnabledDefault = true;
 
     private const string AppRatingCountdownKey = "showappratingcountdown_key";
-    private static readonly int AppRatingCountdownDefault = 3;
+    private static readonly int AppRatingCountdownDefault = Constants.AppRatingCountdownDefaultValue;
 
     private const string AppRatingIterationCounterKey = "showappratingiterationcounter_key";
-    private static readonly int AppRatingIterationCounterDefault = 5;
+    private static readonly int AppRatingIterationCounterDefault = Constants.AppRatingIterationCounterDefaultValue;
 
     public static SettingWrapper<HomePage> StartupHomePage { get; set; } = new(HomePageKey, HomePageDefault);
 
