@@ -92,9 +92,9 @@ namespace Chipmunk
                 // already set.
                 Translator.SetLanguageId(Translator.GetDefaultLanguageId());
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                Util.LogError("Failed to initialize translations", e2);
+                Util.LogError("Failed to initialize translations", e);
             }
 
             try
