@@ -385,8 +385,8 @@ namespace Chipmunk.ViewModels
                 string currGrade = grade;
                 grades.Clear();
                 // When no school matches the typed text, an empty ID is sent to the grade lookup.
-                string selectedDistrict = Settings.Schools.Find(s => { return s.Name == SchoolText; })?.SchoolID ?? string.Empty;
-                Grades = await App.BPInfoService.GetAddStudentGrades(selectedDistrict);
+                string selectedSchoolId = Settings.Schools.Find(s => { return s.Name == SchoolText; })?.SchoolID ?? string.Empty;
+                Grades = await App.BPInfoService.GetAddStudentGrades(selectedSchoolId);
                 // The collection is replaced rather than refilled, so the picker rebinds to the
                 // new list.
                 grades = new ObservableCollection<string>(Grades.Select(g => { return g.GradeName; }).ToList());

@@ -2,7 +2,6 @@ using System.Windows.Input;
 using Chipmunk.Models;
 using Chipmunk.Utilities;
 using Chipmunk.Views;
-using MauiEx = Microsoft.Maui.Controls;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Models;
@@ -178,7 +177,7 @@ namespace Chipmunk.ViewModels
                 if (!hasInternet)
                 {
                     Logger.Log("SendRatingClickedCommand", "NoInternet");
-                    await MauiEx.Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
+                    await Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
 
                     return;
                 }

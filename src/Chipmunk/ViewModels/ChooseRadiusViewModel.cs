@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Chipmunk.Controls;
 using Chipmunk.Models;
 using Chipmunk.Utilities;
-using MauiEx = Microsoft.Maui.Controls;
 using Ralriren.Apps.Shared.Localization;
 using Ralriren.Apps.Shared.Logging;
 using Ralriren.Apps.Shared.Primitives;
@@ -58,15 +57,15 @@ namespace Chipmunk.ViewModels
 
         #region public commands
 
-        public ICommand StudentChanged => new MauiEx.Command(StudentChangedCommand);
-        public ICommand StopChanged => new MauiEx.Command(StopChangedCommand);
-        public ICommand Help => new MauiEx.Command(HelpCommand);
-        public ICommand Info => new MauiEx.Command(InfoCommand);
+        public ICommand StudentChanged => new Command(StudentChangedCommand);
+        public ICommand StopChanged => new Command(StopChangedCommand);
+        public ICommand Help => new Command(HelpCommand);
+        public ICommand Info => new Command(InfoCommand);
 
-        public ICommand SaveButtonClicked => new MauiEx.Command(SaveButtonClickedCommand);
-        public ICommand SaveAllButtonClicked => new MauiEx.Command(SaveAllButtonClickedCommand);
+        public ICommand SaveButtonClicked => new Command(SaveButtonClickedCommand);
+        public ICommand SaveAllButtonClicked => new Command(SaveAllButtonClickedCommand);
 
-        public ICommand RadiusSliderValueChanged => new MauiEx.Command(RadiusSliderValueChangedCommand);
+        public ICommand RadiusSliderValueChanged => new Command(RadiusSliderValueChangedCommand);
 
         #endregion
 
@@ -260,7 +259,7 @@ namespace Chipmunk.ViewModels
             {
                 // Without internet the method returns before loading, so dataLoaded stays false
                 // and the next appearance retries.
-                await MauiEx.Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
+                await Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
                 return;
             }
 
@@ -401,7 +400,7 @@ namespace Chipmunk.ViewModels
             var hasInternet = await Util.HasInternet();
             if (!hasInternet)
             {
-                await MauiEx.Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
+                await Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
                 return;
             }
 
@@ -449,7 +448,7 @@ namespace Chipmunk.ViewModels
             var hasInternet = await Util.HasInternet();
             if (!hasInternet)
             {
-                await MauiEx.Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
+                await Application.Current.MainPage.DisplayAlert(Translations.Error, Translations.PleaseCheckInternet, Translations.Ok);
                 return;
             }
 

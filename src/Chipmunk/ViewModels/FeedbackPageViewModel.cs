@@ -297,22 +297,22 @@ namespace Chipmunk.ViewModels
 
             // Data is one JSON object with four sections: form fields, device details, the
             // settings dump and the tracker user settings.
-            Dictionary<string, object> obj = new Dictionary<string, object>();
-            obj.Add("Form Information", ParseForm());
-            obj.Add("Device Information", LoadDebugInformation());
-            obj.Add("XamSettings", XamSettings.ToDebugDictionary());
+            Dictionary<string, object> debugData = new Dictionary<string, object>();
+            debugData.Add("Form Information", ParseForm());
+            debugData.Add("Device Information", LoadDebugInformation());
+            debugData.Add("XamSettings", XamSettings.ToDebugDictionary());
             if (App.trackerSettings == null || App.trackerSettings.data == null)
             {
                 // A placeholder object is sent when no tracker settings exist, so the
                 // "ChipmunkUserSettings" key is always present.
-                obj.Add("ChipmunkUserSettings", new Dictionary<string, string> { { "HasValue", "False" } });
+                debugData.Add("ChipmunkUserSettings", new Dictionary<string, string> { { "HasValue", "False" } });
             }
             else
             {
-                obj.Add("ChipmunkUserSettings", App.trackerSettings.data);
+                debugData.Add("ChipmunkUserSettings", App.trackerSettings.data);
             }
 
-            submission.Data = JsonConvert.SerializeObject(obj);
+            submission.Data = JsonConvert.SerializeObject(debugData);
             return submission;
         }
 
@@ -354,7 +354,7 @@ namespace Chipmunk.ViewModels
 
         protected Dictionary<string, string> LoadDebugInformation()
         {
-            Dictionary<string, string> DeviceInfo1 = new Dictionary<string, string>
+            Dictionary<string, string> debugInformation = new Dictionary<string, string>
             {
                 { "Model", DeviceInfo.Current.Model },
                 { "Manufacturer", DeviceInfo.Current.Manufacturer },
@@ -371,8 +371,8 @@ namespace Chipmunk.ViewModels
                 } },
             };
             // Reads the push opt-in state from OneSignal at the moment the form is built.
-            DeviceInfo1.Add("OneSignal Notifications Enabled", OneSignalSDK.DotNet.OneSignal.User.PushSubscription.OptedIn ? "True" : "False");
-            return DeviceInfo1;
+            debugInformation.Add("OneSignal Notifications Enabled", OneSignalSDK.DotNet.OneSignal.User.PushSubscription.OptedIn ? "True" : "False");
+            return debugInformation;
         }
 
         /// <summary>

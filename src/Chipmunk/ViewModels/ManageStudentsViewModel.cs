@@ -77,8 +77,8 @@ public class ManageStudentsViewModel : PageViewModel
 
         // Reloads when nothing has loaded yet, when the list is empty, or when the last refresh is
         // more than five minutes old. Otherwise the cached list is reused.
-        bool noStudentsLoaded = !StudentsLoaded || Students.Count == 0 || LastStudentRefresh < DateTime.Now - TimeSpan.FromMinutes(5);
-        if (noStudentsLoaded)
+        bool reloadNeeded = !StudentsLoaded || Students.Count == 0 || LastStudentRefresh < DateTime.Now - TimeSpan.FromMinutes(5);
+        if (reloadNeeded)
         {
             // The saved login is checked before loading, so an expired token sends the user to the
             // code entry page instead of failing in the student request.
@@ -215,7 +215,7 @@ public class ManageStudentsViewModel : PageViewModel
         }
         var yes = await Application.Current.MainPage.DisplayAlert(Translations.RemoveStudent, Translations.RemoveStudentConfirm, Translations.Ok, Translations.Cancel);
         // In demo mode the confirmation does nothing, and the demo list stays as it is.
-        if ((bool)yes && !(bool)XamSettings.DemoMode)
+        if (yes && !(bool)XamSettings.DemoMode)
         {
             // The connection is checked again after the confirmation dialog, because it may have
             // dropped while the dialog was open.

@@ -145,8 +145,8 @@ public class MapPageViewModel : PageViewModel
             bool forceUpdateMap = true;
             if (CurrStudent != "")
             {
-                var temp = studentETAs.FirstOrDefault(s => s.StudentName == CurrStudent);
-                if (temp?.StudentName != null)
+                var matchingETA = studentETAs.FirstOrDefault(s => s.StudentName == CurrStudent);
+                if (matchingETA?.StudentName != null)
                 {
                     forceUpdateMap = false;
                     Student = CurrStudent;

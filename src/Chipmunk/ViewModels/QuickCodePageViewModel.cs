@@ -168,12 +168,12 @@ namespace Chipmunk.ViewModels
 						string disclaimer = await App.BPInfoService.GetClientDisclaimer(Translator.GetDefaultLanguageId());
 						if (!string.IsNullOrEmpty(disclaimer))
 						{
-							var options = await Application.Current.MainPage.DisplayAlert(
+							var agreed = await Application.Current.MainPage.DisplayAlert(
 					Translations.DisclaimerTitle, disclaimer, Translations.IAgree, Translations.Cancel);
 
 							// Declining the disclaimer returns before any settings are saved, so
 							// the previous client stays in effect.
-							if (!options)
+							if (!agreed)
 							{
 								return;
 							}
@@ -253,13 +253,13 @@ namespace Chipmunk.ViewModels
 				return;
 			}
 
-			var IAppInfo = Constants.Get;
+			var appInfo = Constants.Get;
 
             List<string> Codes = [];
 
 			try
             {
-				Codes = await App.API2Service.GetAllClientCodes(IAppInfo.ApplicationGuid);
+				Codes = await App.API2Service.GetAllClientCodes(appInfo.ApplicationGuid);
 				ClientCodes = new ObservableCollection<string>(Codes);
             }
 			catch (Exception e)

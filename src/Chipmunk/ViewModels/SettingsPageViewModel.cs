@@ -564,54 +564,54 @@ namespace Chipmunk.ViewModels
                 }
 
                 //Check if object exists and is not empty
-                var val = true;
+                var alertNotificationsOn = true;
                 if (tags.ContainsKey(OneSignalConstants.OneSignalTag_AlertNotifications))
                 {
-                    val = ((string)tags[OneSignalConstants.OneSignalTag_AlertNotifications] != "0");
+                    alertNotificationsOn = ((string)tags[OneSignalConstants.OneSignalTag_AlertNotifications] != "0");
                 }
-                AlertNotifications = val;
-                XamSettings.AlertNotifications.Set(val);
+                AlertNotifications = alertNotificationsOn;
+                XamSettings.AlertNotifications.Set(alertNotificationsOn);
 
                 // With no ETA tag the default is 15 minutes. A tag value other than 0, 5, 10 or 15
                 // leaves the selection and the stored time as they were.
-                var dist = "15";
+                var etaNotificationMinutes = "15";
                 if (tags.ContainsKey(OneSignalConstants.OneSignalTag_ETANotificationTime))
                 {
-                    dist = (string)tags[OneSignalConstants.OneSignalTag_ETANotificationTime];
+                    etaNotificationMinutes = (string)tags[OneSignalConstants.OneSignalTag_ETANotificationTime];
                 }
-                if (dist == "0")
+                if (etaNotificationMinutes == "0")
                 {
                     ETANotificationSelected = Translations.ETANotificationNone;
                     XamSettings.ETANotificationTime.Set(0);
                 }
-                else if (dist == "5")
+                else if (etaNotificationMinutes == "5")
                 {
                     ETANotificationSelected = Translations.ETANotification5;
                     XamSettings.ETANotificationTime.Set(5);
                 }
-                else if (dist == "10")
+                else if (etaNotificationMinutes == "10")
                 {
                     ETANotificationSelected = Translations.ETANotification10;
                     XamSettings.ETANotificationTime.Set(10);
                 }
-                else if (dist == "15")
+                else if (etaNotificationMinutes == "15")
                 {
                     ETANotificationSelected = Translations.ETANotification15;
                     XamSettings.ETANotificationTime.Set(15);
                 }
-                var stop = "3";
+                var schoolStopTag = "3";
                 if (tags.ContainsKey(OneSignalConstants.OneSignalTag_SchoolStopNotifications))
                 {
-                    stop = (string)tags[OneSignalConstants.OneSignalTag_SchoolStopNotifications];
+                    schoolStopTag = (string)tags[OneSignalConstants.OneSignalTag_SchoolStopNotifications];
                 }
                 // int.Parse throws if the tag is not a whole number. No handler here catches that,
                 // so a bad tag escapes this method.
-                XamSettings.SchoolStopNotifications.Set(int.Parse(stop));
+                XamSettings.SchoolStopNotifications.Set(int.Parse(schoolStopTag));
                 // SchoolStopNotifications is a bit mask: 1 = arrive, 2 = depart, 3 = both, 0 =
                 // none. For example, a tag of 3 gives 3 & 1 = 1 and 3 & 2 = 2, so both switches
                 // are on. Read from the tag: the arrive switch's handler stores its own mask.
-                ArriveSchoolNotifications = ((int.Parse(stop) & 1) > 0);
-                DepartSchoolNotifications = ((int.Parse(stop) & 2) > 0);
+                ArriveSchoolNotifications = ((int.Parse(schoolStopTag) & 1) > 0);
+                DepartSchoolNotifications = ((int.Parse(schoolStopTag) & 2) > 0);
 
                 // Tags that start with the wrapper's type name were dropped above. When any were
                 // dropped, the three handlers run again so OneSignal gets fresh tags from the
@@ -686,20 +686,20 @@ namespace Chipmunk.ViewModels
 
             // Builds the bit mask back from the switches: arrive adds 1 and depart adds 2, so both
             // on gives 3.
-            int val = 0;
+            int schoolStopMask = 0;
             if (ArriveSchoolNotifications)
-                val++;
+                schoolStopMask++;
             if (DepartSchoolNotifications)
-                val += 2;
+                schoolStopMask += 2;
 
-            if ((int)XamSettings.SchoolStopNotifications == val)
+            if ((int)XamSettings.SchoolStopNotifications == schoolStopMask)
                 return;
-            XamSettings.SchoolStopNotifications.Set(val);
+            XamSettings.SchoolStopNotifications.Set(schoolStopMask);
             XamSettings.UpdateAnalyticsSettings();
 
             if ((bool)XamSettings.OneSignalInitialized)
             {
-                OneSignalUtilities.OneSignalSendTag(OneSignalConstants.OneSignalTag_SchoolStopNotifications, val.ToString());
+                OneSignalUtilities.OneSignalSendTag(OneSignalConstants.OneSignalTag_SchoolStopNotifications, schoolStopMask.ToString());
             }
         }
 
