@@ -132,7 +132,7 @@ public static class DistanceUtil
             return null;
         }
 
-        const double R = 6371e3;
+        const double R = EarthRadius;
         var OtherLatRad = degToRad(A.Latitude);
         var OtherLongRad = degToRad(A.Longitude);
         var DestLatRad = degToRad(B.Latitude);
@@ -151,11 +151,11 @@ public static class DistanceUtil
 
         // Moves from A along the A-to-B bearing by dAlong, so the result is the point's
         // perpendicular projection on the great circle through A and B.
-        var pTrue = Math.Asin(Math.Sin(OtherLatRad) * Math.Cos(dAlong / R) + Math.Cos(OtherLatRad) * Math.Sin(dAlong / R) * Math.Cos(B_Bearing));
-        var pLong = OtherLongRad + Math.Atan2(Math.Sin(B_Bearing) * Math.Sin(dAlong / R) * Math.Cos(OtherLatRad), Math.Cos(dAlong / R) - Math.Sin(OtherLatRad) * Math.Sin(pTrue));
+        var pLat = Math.Asin(Math.Sin(OtherLatRad) * Math.Cos(dAlong / R) + Math.Cos(OtherLatRad) * Math.Sin(dAlong / R) * Math.Cos(B_Bearing));
+        var pLong = OtherLongRad + Math.Atan2(Math.Sin(B_Bearing) * Math.Sin(dAlong / R) * Math.Cos(OtherLatRad), Math.Cos(dAlong / R) - Math.Sin(OtherLatRad) * Math.Sin(pLat));
 
 
-        return new LatLong(pTrue * 180.0 / Math.PI, pLong * 180.0 / Math.PI);
+        return new LatLong(pLat * 180.0 / Math.PI, pLong * 180.0 / Math.PI);
     }
 
     public static double MetersOffLine(LatLong point, LatLong lineStart, LatLong lineEnd)
