@@ -229,8 +229,7 @@ namespace Ralriren.Apps.Shared.Utilities
                 ft = "ft"; mi = "mi"; mi_singular = "mi";
             }
 
-            var u = TurnsDistanceUnit;
-            switch (u)
+            switch (TurnsDistanceUnit)
             {
                 case TurnsDistanceUnit.Metric:
                     if (distance < 100)

@@ -581,8 +581,7 @@ public class FakeTracker
             new(dtNow - new TimeSpan(0, 0, 12), 25.737795, -80.365970),
         };
 
-        var res = DeterminePoints(dtNow, fullpath);
-        (double busLatitude, double busLongitude, List<BusPathPoint> busPath, double ETATime, int BusHeading) = res;
+        (double busLatitude, double busLongitude, List<BusPathPoint> busPath, double ETATime, int BusHeading) = DeterminePoints(dtNow, fullpath);
 
         // 148.5 is 15 * 9.9, so the ETA works out to (24 - index) * 9.9 s. It reaches zero at
         // index 24 and goes negative after that.
